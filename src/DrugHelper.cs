@@ -1,0 +1,12 @@
+namespace BRARARIO.Common
+{
+    /// <summary>
+    /// Has no members beyond a constructor.
+    /// </summary>
+    public class DrugHelper
+    {
+        public DrugHelper()
+        { }
+
+    }
+}
