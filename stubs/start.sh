@@ -1,0 +1,4 @@
+#!/usr/bin/env bash
+# Starts every stand-in the tests and the example need (each line below names one); stop.sh ends them.
+set -euo pipefail
+cd "$(dirname "$0")"

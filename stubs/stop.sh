@@ -1,0 +1,3 @@
+#!/usr/bin/env bash
+# Stops what start.sh started.
+cd "$(dirname "$0")"
