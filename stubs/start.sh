@@ -2,3 +2,10 @@
 # Starts every stand-in the tests and the example need (each line below names one); stop.sh ends them.
 set -euo pipefail
 cd "$(dirname "$0")"
+
+# SMTP server for Mail: Debian's aiosmtpd on 127.0.0.1:25, storing each message it receives in
+# stubs/.run/mail (a Maildir the tests read).
+rm -rf .run/mail; mkdir -p .run
+/usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$PWD/.run/mail" > .run/smtp.log 2>&1 &
+echo $! > .run/smtp.pid
+for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && break; sleep 0.1; done
