@@ -707,7 +707,7 @@ namespace BRARARIO.Common
             row["就医序号"] = Encoding.Default.GetString(bBuffer, 0 + 13, 4);
             row["医院代码"] = Encoding.Default.GetString(bBuffer, 0 + 13 + 4, 10);
             row["安全签章"] = Encoding.Default.GetString(bBuffer, 0 + 13 + 4 + 10, 128);
-            row["安全模块"] = Encoding.Default.GetString(bBuffer, 0 + 13 + 4 + 10 + 128 + 2, 2);
+            row["安全模块"] = Encoding.Default.GetString(bBuffer, 0 + 13 + 4 + 10 + 128, 12);
             row["回传讯息"] = GetResultMessage(iResult);
 
             dt.Rows.Add(row);

@@ -286,7 +286,7 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
             drBasicData["医事人员性别"] =System.Text.Encoding.Default.GetString(abOut, 42, 1);
             drBasicData["医事人员出生日期"] = System.Text.Encoding.Default.GetString(abOut, 43, 7);
             drBasicData["医事人员身份证号"] = System.Text.Encoding.Default.GetString(abOut, 50, 11);
-            drBasicData["医事人员类别"] =System.Text.Encoding.Default.GetString(abOut, 158, 1) ;
+            drBasicData["医事人员类别"] =System.Text.Encoding.Default.GetString(abOut, 61, 1) ;
             drBasicData["错误讯息"] = GetErrorMessage(iResult);
 
             dtBasicData.Rows.Add(drBasicData);
