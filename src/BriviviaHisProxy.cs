@@ -17,8 +17,8 @@ namespace BRARARIO.Common
         /// </summary>
         private static HisApplayClient _HisApplay;
         /// <summary>
-        /// Created on first access and reused for every later call, always with the fixed platform
-        /// address.
+        /// Created on first access and reused for every later call, with the address named by the
+        /// appSettings key HisPlatformAddress, or the fixed platform address when the key is absent.
         /// </summary>
         private static HisApplayClient HisApplay
         {
@@ -26,7 +26,7 @@ namespace BRARARIO.Common
             {
                 if (_HisApplay == null)
                 {
-                    System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress("http://203.0.113.10:7790/HisPlatform.svc?wsdl");
+                    System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["HisPlatformAddress"] ?? "http://203.0.113.10:7790/HisPlatform.svc?wsdl");
                     _HisApplay = new HisApplayClient(ConfigBinding.BasicHttpBinding, endpointAddress);
                 }
                 return _HisApplay;
