@@ -193,12 +193,10 @@ namespace BRARARIO.Common
         {
             try
             {
-                //  先讀取RECXml
-                xmlDoc.Load(configPath);
                 //  設定節點的值為指定的值
                 node.InnerText = value;
                 //  儲存設定檔
-                xmlDoc.Save(configPath);
+                node.OwnerDocument.Save(configPath);
                 return true;
             }
             catch
@@ -219,14 +217,12 @@ namespace BRARARIO.Common
         {
             try
             {
-                //  先讀取RECXml
-                xmlDoc.Load(configPath);
                 // The cast throws for non-element nodes, and the catch turns that into false.
                 XmlElement element = (XmlElement)node;
                 //  新增屬性及屬性值
                 element.SetAttribute(attributeName, attributeValue);
                 //  儲存設定檔
-                xmlDoc.Save(configPath);
+                node.OwnerDocument.Save(configPath);
                 return true;
             }
             catch

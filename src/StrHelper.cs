@@ -221,6 +221,8 @@ namespace BRARARIO.Common
                 }
                 i_aclen++;
             }
+            if (i_acst < a_str.Length)
+                objList.Add(a_str.Substring(i_acst));
             return objList.ToArray();
         }
         #endregion
@@ -234,7 +236,7 @@ namespace BRARARIO.Common
         public static string LeftString(string str, int length)
         {
             // Returns the last length characters, the whole string when it is shorter.
-            return str.Substring((str.Length < length ? str.Length : str.Length - length));
+            return str.Substring((str.Length < length ? 0 : str.Length - length));
         }
 
         #endregion LeftString

@@ -86,7 +86,7 @@ namespace BRARARIO.Common
         public void Header(int Pos, string S)
         {
             Col(Pos, S);
-            int Len = GetLength(S.ToString());
+            int Len = S.Length;
             if (Len > PageWidth) Len = PageWidth;
             for (int i = 0; i < Len; i++)
                 _Header[Pos + i - 1] = S[i];
@@ -164,7 +164,7 @@ namespace BRARARIO.Common
                 string[] SArr = S.Split(LFs);
                 for (i = 0; i < SArr.Length; i++)
                 {
-                    if (GetLength(SArr[i]) > 0 && GetLength(SArr[i]) < PageW)
+                    if (GetLength(SArr[i]) > 0 && GetLength(SArr[i]) <= PageW)
                     {
                         sArr.Add(SArr[i]);
                     }
