@@ -27,6 +27,13 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(1, table.Rows.Count);
             Assert.Equal("1234", table.DataTable.Rows[0]["ChartNo"]);
             Assert.Equal("2", table.DataTable.Rows[0]["Qty"]);
+
+            table.AddRow();
+            Assert.Equal(1, table.Rows.Count);
+            table.FieldByName("Price").AsDecimal = 3.5m;
+            Assert.Equal(typeof(decimal), table.DataTable.Columns["Price"].DataType);
+            Assert.Equal(2, table.DataSet.Tables[0].Rows.Count);
+            Assert.Equal(string.Empty, table.Row[9]);
         }
     }
 }
