@@ -3,14 +3,14 @@ CREATE TABLE VisitRecord (VisitNo integer PRIMARY KEY, ChartNo integer, VisitDat
 CREATE TABLE MedOrder (OrderNo integer PRIMARY KEY, VisitNo integer, ExpandTime timestamp, PreExecTime timestamp, MedType integer,
   TranCode char(1), OrderTime timestamp, ExecLoc integer, OrderUser integer, VsDrNo integer, ExecUser integer, MedSummary varchar(500));
 CREATE TABLE MedItem (ItemNo integer PRIMARY KEY, OrderNo integer, ItemCode varchar(20), SeqNo integer, AccountNo integer,
-  IsSelf boolean, UsageNo varchar(10), WayNo varchar(10), Dose numeric(10,3), TotQty numeric(10,3), ExecQty numeric(10,3),
+  IsSelf boolean, UsageNo varchar(10), WayNo integer, Dose numeric(10,3), TotQty numeric(10,3), ExecQty numeric(10,3),
   TreatTime timestamp, TreatStatus char(1), TreatUser integer, UpdateUser integer, UpdateTime timestamp,
   KeepTime integer, PreAccountDate timestamp, InvLoc integer);
 CREATE TABLE InPatient (VisitNo integer PRIMARY KEY, DischargeTime timestamp, ChargeStatus char(1), UpdateUser integer,
   PreDischargeTime timestamp, NhiAmt numeric(12,2));
 CREATE TABLE MedCodeSet (ItemCode varchar(20), OldCode varchar(20), SaleRate numeric(10,4), DoseUnit varchar(10), ExpireHour numeric(10,2),
-  MedType integer, WayNo varchar(10), StartTime timestamp, EndTime timestamp, IsAccount boolean, IsAddCount boolean, NhiCode varchar(12));
-CREATE TABLE MedWaySet (WayNo varchar(10), Way varchar(50));
+  MedType integer, WayNo integer, StartTime timestamp, EndTime timestamp, IsAccount boolean, IsAddCount boolean, NhiCode varchar(12));
+CREATE TABLE MedWaySet (WayNo integer, Way varchar(50));
 CREATE TABLE MedCode (ItemCode varchar(20), OldCode varchar(20));
 CREATE TABLE Division (DivNo integer PRIMARY KEY, DivCode varchar(10), DivName varchar(50), UpdateUser integer, UpdateTime timestamp);
 CREATE TABLE EmpDivision (DivNo integer, EmpNo integer);

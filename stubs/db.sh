@@ -17,7 +17,7 @@ stop() {
 case "${1:-}" in
 start)
   stop
-  rm -rf "$run/pg" && mkdir -p "$run/sock"
+  rm -rf "$run/pg" "$run"/*.log && mkdir -p "$run/sock"
   chown postgres "$run" "$run/sock"
   pg "$bin/initdb" -D "$run/pg" -U postgres -A trust -E UTF8 --locale=C.UTF-8 -N > "$run/initdb.log"
   pg "$bin/pg_ctl" -D "$run/pg" -l "$run/pg.log" -w \

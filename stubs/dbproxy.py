@@ -8,6 +8,7 @@ PostgreSQL can't parse:
   CONVERT(varchar(10), GETDATE(), 120)           -> CURRENT_DATE (today's date)
   cast( convert(char(10),X,111) as datetime)     -> date_trunc('day', X) (X's date)
   @@IDENTITY                                     -> lastval()
+  ... UNION ... ORDER BY a.X, b.Y                -> ... ORDER BY X, Y (a union sorts by its own columns)
 Everything else passes through untouched. Answers 'N' to SSLRequest and GSSENCRequest.
 Usage: dbproxy.py LISTEN_PORT POSTGRES_PORT
 """
@@ -22,6 +23,7 @@ TODAY = re.compile(r"CONVERT\s*\(\s*varchar\s*\(\s*10\s*\)\s*,\s*GETDATE\s*\(\s*
 DATEOF = re.compile(r"cast\s*\(\s*convert\s*\(\s*char\s*\(\s*10\s*\)\s*,", re.I)
 DATEOF_END = re.compile(r"\s*111\s*\)\s*as\s+datetime\s*\)", re.I)
 IDENTITY = re.compile(r"@@IDENTITY\b", re.I)
+UNION_ORDER = re.compile(r"(\bUNION\b.*\bORDER\s+BY\b)([^()']*)$", re.I | re.S)
 
 
 def scan(sql, i, stops):
@@ -49,6 +51,7 @@ def scan(sql, i, stops):
 def rewrite(sql):
     sql = TODAY.sub("CURRENT_DATE", sql)
     sql = IDENTITY.sub("lastval()", sql)
+    sql = UNION_ORDER.sub(lambda u: u.group(1) + re.sub(r"\b\w+\.(?=\w)", "", u.group(2)), sql)
     m = DATEOF.search(sql)
     while m:
         end = scan(sql, m.end(), ",")

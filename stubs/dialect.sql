@@ -28,3 +28,14 @@ CREATE CAST (bpchar AS date) WITH FUNCTION str_date(bpchar) AS ASSIGNMENT;
 CREATE FUNCTION getdate() RETURNS timestamp AS $$ SELECT LOCALTIMESTAMP $$ LANGUAGE sql STABLE;
 CREATE FUNCTION ts_add_days(timestamp, numeric) RETURNS timestamp AS $$ SELECT $1 + $2 * interval '1 day' $$ LANGUAGE sql IMMUTABLE;
 CREATE OPERATOR + (LEFTARG = timestamp, RIGHTARG = numeric, FUNCTION = ts_add_days);
+
+-- Informix stores an empty string bound for a nullable number or date as NULL. The columns that take
+-- one are text in db/ and list themselves in a table's empty_as_null trigger.
+CREATE FUNCTION empty_as_null() RETURNS trigger AS $$
+DECLARE c text;
+BEGIN
+  FOREACH c IN ARRAY TG_ARGV LOOP
+    IF to_jsonb(NEW) ->> c = '' THEN NEW := jsonb_populate_record(NEW, jsonb_build_object(c, NULL)); END IF;
+  END LOOP;
+  RETURN NEW;
+END $$ LANGUAGE plpgsql;
