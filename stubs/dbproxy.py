@@ -7,7 +7,7 @@ PostgreSQL can't parse:
   SELECT first n ... / SELECT TOP n ...          -> SELECT ... LIMIT n
   CONVERT(varchar(10), GETDATE(), 120)           -> CURRENT_DATE (today's date)
   cast( convert(char(10),X,111) as datetime)     -> date_trunc('day', X) (X's date)
-  @@IDENTITY                                     -> lastval()
+  @@IDENTITY                                     -> last_identity() (lastval(), NULL before any; dialect.sql)
   ... UNION ... ORDER BY a.X, b.Y                -> ... ORDER BY X, Y (a union sorts by its own columns)
 Everything else passes through untouched. Answers 'N' to SSLRequest and GSSENCRequest.
 Usage: dbproxy.py LISTEN_PORT POSTGRES_PORT
@@ -50,7 +50,7 @@ def scan(sql, i, stops):
 
 def rewrite(sql):
     sql = TODAY.sub("CURRENT_DATE", sql)
-    sql = IDENTITY.sub("lastval()", sql)
+    sql = IDENTITY.sub("last_identity()", sql)
     sql = UNION_ORDER.sub(lambda u: u.group(1) + re.sub(r"\b\w+\.(?=\w)", "", u.group(2)), sql)
     m = DATEOF.search(sql)
     while m:

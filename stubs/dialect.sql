@@ -39,3 +39,11 @@ BEGIN
   END LOOP;
   RETURN NEW;
 END $$ LANGUAGE plpgsql;
+
+-- @@IDENTITY (rewritten to this by stubs/dbproxy.py): the last identity this session made, NULL before any.
+CREATE FUNCTION last_identity() RETURNS bigint AS $$
+BEGIN
+  RETURN lastval();
+EXCEPTION WHEN object_not_in_prerequisite_state THEN
+  RETURN NULL;
+END $$ LANGUAGE plpgsql;

@@ -126,6 +126,15 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(keys[0] + 1, keys[1]);
             DataTable table = TestDb.Query("DataWarehouse", "SELECT DrgCode FROM FactDrgFeeMt WHERE DrgFeeNo = @p0", keys[1]);
             Assert.Equal("D1", table.Rows[0]["DrgCode"]);
+
+            // A statement that inserts no row gives back 0.
+            Sql update = new Sql("DataWarehouse");
+            update.Command.Add("UPDATE FactDrgFeeMt SET Zone = @Zone WHERE DrgFeeNo = @DrgFeeNo");
+            update.ParamByName("Zone").AsString = "A";
+            update.ParamByName("DrgFeeNo").AsInteger = keys[1];
+            int key;
+            Assert.Equal(1, update.ExecuteNonQuery(out key));
+            Assert.Equal(0, key);
         }
 
         [Fact]
