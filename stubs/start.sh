@@ -2,6 +2,7 @@
 # Starts every stand-in the tests and the example need (each line below names one); stop.sh ends them.
 set -euo pipefail
 cd "$(dirname "$0")"
+bash db.sh start    # PostgreSQL + dialect proxy for the SQL Server and Informix databases (db/)
 
 # SMTP server for Mail: Debian's aiosmtpd on 127.0.0.1:25, storing each message it receives in
 # stubs/.run/mail (a Maildir the tests read).
