@@ -370,7 +370,7 @@ namespace BRARARIO.Common
             try
             {
 
-                // Receives the affected row count from ExecuteNonQuery through the out parameter.
+                // Receives the identity of the new header row (its DrgFeeNo) through the out parameter.
                 int i = 0;
                 _NonQueryDWarehouse.Command.Clear();
                 _NonQueryDWarehouse.Command.Add("INSERT INTO FactDrgFeeMt");
@@ -507,8 +507,8 @@ namespace BRARARIO.Common
                 _NonQueryDWarehouse.ParamByName("UpdateUser").AsString = FactDrg["UpdateUser"].ToString().Trim();
                 _NonQueryDWarehouse.ParamByName("UpdateTime").AsDateTime = Convert.ToDateTime(FactDrg["UpdateTime"]);
 
-                // A successful insert returns 1. Any exception is logged under "FactDrgFeeMt" and
-                // returns 0, so callers should check for 0 before writing detail rows.
+                // A successful insert returns the new DrgFeeNo, which the caller puts on every detail
+                // row. Any exception is logged under "FactDrgFeeMt" and returns 0.
                 _NonQueryDWarehouse.ExecuteNonQuery(out i);
 
                 return i;
