@@ -127,7 +127,7 @@ namespace BRARARIO.Common
             {
                 dT.FieldByName("IsSevere").AsString = "0";
             }
-            dT.FieldByName("StartDate").AsString = DbConvert.ToDateTime(DimIcd["StartDate"], Convert.ToDateTime(DimIcd["StartDate1"])).ToShortDateString();
+            dT.FieldByName("StartDate").AsString = DbConvert.ToDateTime(DimIcd["StartDate"], DimIcd["StartDate1"]).ToShortDateString();
             dT.FieldByName("EndDate").AsDateTime = Convert.ToDateTime("2999/12/31");
             dT.FieldByName("DrgCode").AsString = DbConvert.ToString(DimIcd["DrgCode"], "");
             dT.FieldByName("OprCode").AsString = DbConvert.ToString(DimIcd["OprCode"], "");

@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Linq;
 using BRARARIO.Common;
 using Xunit;
 
@@ -122,10 +123,10 @@ namespace BRARARIO.Common.Tests
             DateTime changed = new DateTime(2020, 5, 6, 7, 8, 9);
             icd.Rows.Add("J14D", "2", "", "", "Y", "M", "N", "Y", "N", "N", "", "", Start, changed);
             icd.Rows.Add("J14E", "2", "", "", "Y", "M", "N", "Y", "N", "N", "", "", DBNull.Value, changed);
+            icd.Rows.Add("J14F", "2", "", "", "Y", "M", "N", "Y", "N", "N", "", "", Start, DBNull.Value);
             DimIcd dimIcd = new DimIcd("IPD");
 
-            Assert.Equal(Start, Convert.ToDateTime(dimIcd.GetNewDimIcd(icd.Rows[0])["StartDate"]));
-            Assert.Equal(changed.Date, Convert.ToDateTime(dimIcd.GetNewDimIcd(icd.Rows[1])["StartDate"]));
+            Assert.Equal(new[] { Start, changed.Date, Start }, new[] { 0, 1, 2 }.Select(i => Convert.ToDateTime(dimIcd.GetNewDimIcd(icd.Rows[i])["StartDate"])));
         }
 
         [Fact]
