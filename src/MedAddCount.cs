@@ -13,9 +13,6 @@ namespace BRARARIO.Common
         Odbc _OdbcIPD;
         string _OdbcIPDDB;
 
-        /// <summary>
-        /// OdbcConnIPD is not stored, so _OdbcIPD and _OdbcIPDDB stay unset by this constructor.
-        /// </summary>
         public MedAddCount(string OdbcConnIPD)
         {
             if (_Sql == null)
@@ -30,6 +27,11 @@ namespace BRARARIO.Common
             {
                 _Sql2 = new Sql("HealthResource");
             }
+            if (_OdbcIPD == null || _OdbcIPDDB != OdbcConnIPD)
+            {
+                _OdbcIPD = new Odbc(OdbcConnIPD);
+            }
+            _OdbcIPDDB = OdbcConnIPD;
        }
 
         DataSet _DataSet = new DataSet();
@@ -79,6 +81,9 @@ namespace BRARARIO.Common
                 _Sql.Command.Add("       c.UpdateTime,");
                 _Sql.Command.Add("       0 as WayNo1,");
                 _Sql.Command.Add("       c.KeepTime,");
+                _Sql.Command.Add("       c.PreAccountDate,");
+                _Sql.Command.Add("       c.InvLoc,");
+                _Sql.Command.Add("       b.MedSummary,");
                 _Sql.Command.Add("       '' as Remark ");
                 _Sql.Command.Add("  FROM MedOrder b,MedItem c,VisitRecord a,InPatient d,MedCodeSet e");
                 _Sql.Command.Add(" WHERE  b.MedType  < 2000  ");

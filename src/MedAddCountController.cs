@@ -177,6 +177,14 @@ namespace BRARARIO.Common
                                     DataRow newrow = objAccount.GetTPNMedItemd(row, PtinpTab.Rows[0], MpriceTab.Rows[0], DpriceTab.Rows[0], dstatudrow["AcntSeq"].ToString());
                                     int InsertInp = objAccount.InsertInpAcnt(newrow);
                                 }
+                                else if (objAccount.GetPriceIsSelf(PtinpTab.Rows[0], Convert.ToDateTime(dstatudrow["UseDate"]), ItemCode) != "N" && dstatudrow["IsSelf"].ToString().Trim() == "N")
+                                {
+                                    MpriceTab = objAccount.GetMprice(ItemCode);
+                                    DpriceTab = objAccount.GetDprice(row, MpriceTab.Rows[0], PtinpTab.Rows[0]);
+                                    double Amount = Convert.ToDouble(DpriceTab.Rows[0]["Amt"].ToString().Trim());
+                                    double SPerAmt = Convert.ToDouble(DpriceTab.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(dstatudrow["AddRate"].ToString().Trim()) / 100;
+                                    int No = objAccount.UpdateInpAcntIsSelf(PtinpTab.Rows[0], Amount, SPerAmt, Convert.ToDateTime(dstatudrow["UseDate"]), ItemCode);
+                                }
                             }
                         }
 

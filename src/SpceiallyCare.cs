@@ -45,7 +45,11 @@ namespace BRARARIO.Common
             {
                 _Sql2 = new Sql("HealthResource");
             }
-
+            if (_OdbcIPD == null || _OdbcIPDDB != OdbcConnIPD)
+            {
+                _OdbcIPD = new Odbc(OdbcConnIPD);
+            }
+            _OdbcIPDDB = OdbcConnIPD;
         }
 
 
@@ -1751,9 +1755,7 @@ namespace BRARARIO.Common
                         sPriceCode = "57022";
                     }
                     break;
-                // Callers pass the first five characters of 53031C, which do not equal this label,
-                // so this case does not run for them.
-                case "57031":
+                case "53031":
                     if (TQty >= 5)
                     {
                         sPriceCode = "87417";
@@ -1841,7 +1843,7 @@ namespace BRARARIO.Common
                         TQty = 1;
                     }
                     break;
-                case "57031":
+                case "53031":
                     if (TQty >= 5)
                     {
                         TQty = 1;
