@@ -15,8 +15,8 @@ namespace BRARARIO.Common
         private string _OdbcIPDDB;
 
         /// <summary>
-        /// Each instance opens its own handles to three databases; only the first one is used by
-        /// the query below.
+        /// Each instance opens its own handles to three databases and one ODBC link; only the first
+        /// one is used by the query below.
         /// </summary>
         public Account(string OdbcConnIPD)
         {
@@ -32,6 +32,11 @@ namespace BRARARIO.Common
             {
                 _Sql2 = new Sql("HealthResource");
             }
+            if (_OdbcIPD == null || _OdbcIPDDB != OdbcConnIPD)
+            {
+                _OdbcIPD = new Odbc(OdbcConnIPD);
+            }
+            _OdbcIPDDB = OdbcConnIPD;
         }
 
         /// <summary>
@@ -60,6 +65,7 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       c.AccountNo,");
             _Sql.Command.Add("       c.IsSelf,");
             _Sql.Command.Add("       b.MedType,");
+            _Sql.Command.Add("       e.MedType as DrugType,");
             _Sql.Command.Add("       c.UsageNo,");
             _Sql.Command.Add("       c.WayNo,");
             _Sql.Command.Add("       c.Dose,");
@@ -70,12 +76,17 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       b.OrderUser,");
             _Sql.Command.Add("       b.VsDrNo,");
             _Sql.Command.Add("       b.ExecUser,");
+            _Sql.Command.Add("       b.TranCode,");
             _Sql.Command.Add("       c.TreatUser,");
             _Sql.Command.Add("       c.UpdateUser,");
             _Sql.Command.Add("       c.UpdateTime,");
             // Constant placeholder so this branch lines up with e.WayNo, which the other two
             // branches return in this position.
             _Sql.Command.Add("       0 as WayNo1,");
+            _Sql.Command.Add("       c.KeepTime,");
+            _Sql.Command.Add("       c.PreAccountDate,");
+            _Sql.Command.Add("       c.InvLoc,");
+            _Sql.Command.Add("       b.MedSummary,");
             _Sql.Command.Add("       '' as Remark " );
             _Sql.Command.Add("  FROM MedOrder b,MedItem c,VisitRecord a,InPatient d,MedCodeSet e");
             _Sql.Command.Add(" WHERE  b.MedType  < 2000  ");
@@ -129,6 +140,7 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       c.AccountNo,");
             _Sql.Command.Add("       c.IsSelf,");
             _Sql.Command.Add("       b.MedType,");
+            _Sql.Command.Add("       e.MedType as DrugType,");
             _Sql.Command.Add("       c.UsageNo,");
             _Sql.Command.Add("       c.WayNo,");
             _Sql.Command.Add("       c.Dose,");
@@ -139,12 +151,17 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       b.OrderUser,");
             _Sql.Command.Add("       b.VsDrNo,");
             _Sql.Command.Add("       b.ExecUser,");
+            _Sql.Command.Add("       b.TranCode,");
             _Sql.Command.Add("       c.TreatUser,");
             _Sql.Command.Add("       c.UpdateUser,");
             _Sql.Command.Add("       c.UpdateTime,");
             // Unlike the first branch, this one takes the route from the code set row rather than
             // a placeholder.
             _Sql.Command.Add("       e.WayNo as WayNo1,");
+            _Sql.Command.Add("       c.KeepTime,");
+            _Sql.Command.Add("       c.PreAccountDate,");
+            _Sql.Command.Add("       c.InvLoc,");
+            _Sql.Command.Add("       b.MedSummary,");
             _Sql.Command.Add("       '' as Remark " );
             _Sql.Command.Add("  FROM MedOrder b,MedItem c,VisitRecord a,InPatient d,MedCodeSet e");
             // Order types of 2000 and above need a higher transaction code than regular orders
@@ -186,6 +203,7 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       c.AccountNo,");
             _Sql.Command.Add("       c.IsSelf,");
             _Sql.Command.Add("       b.MedType,");
+            _Sql.Command.Add("       e.MedType as DrugType,");
             _Sql.Command.Add("       c.UsageNo,");
             _Sql.Command.Add("       c.WayNo,");
             _Sql.Command.Add("       c.Dose,");
@@ -199,10 +217,15 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       b.OrderUser,");
             _Sql.Command.Add("       b.VsDrNo,");
             _Sql.Command.Add("       b.ExecUser,");
+            _Sql.Command.Add("       b.TranCode,");
             _Sql.Command.Add("       b.OrderUser TreatUser,");
             _Sql.Command.Add("       c.UpdateUser,");
             _Sql.Command.Add("       c.UpdateTime,");
             _Sql.Command.Add("       e.WayNo as WayNo1,");
+            _Sql.Command.Add("       c.KeepTime,");
+            _Sql.Command.Add("       c.PreAccountDate,");
+            _Sql.Command.Add("       c.InvLoc,");
+            _Sql.Command.Add("       b.MedSummary,");
             _Sql.Command.Add("       '' as Remark "); 
             _Sql.Command.Add("  FROM MedOrder b,MedItem c,VisitRecord a,InPatient d,MedCodeSet e");
             // This branch applies neither a minimum transaction code nor the IsAccount flag, so

@@ -340,6 +340,25 @@ namespace BRARARIO.Common
         {
             try
             {
+                // Posts the visit's discharge rows (take-home drugs among them) as the per-visit
+                // run posts its drug rows; the outpatient settlement ("Y") takes its patient row
+                // from GetOutPtinp.
+                for (int j = 1; j <= 16; j++)
+                {
+                    foreach (DataRow _medItemd in GetNewOutMedItemd(sZone, VisitNo, j).Rows)
+                    {
+                        DataTable _ptInp = IsOut == "Y" ? GetOutPtinp(_medItemd) : GetPtinp(_medItemd);
+                        DataTable _mprice = GetMprice(_medItemd);
+                        if (_mprice.Rows.Count == 0)
+                            continue;
+                        DataTable _dprice = GetDprice(_medItemd, _mprice.Rows[0], _ptInp.Rows[0]);
+                        if (_dprice.Rows.Count == 0)
+                            continue;
+                        DataRow _oldMedItemd = GetOldMedItemd(_medItemd, _ptInp.Rows[0], _mprice.Rows[0], _dprice.Rows[0]);
+                        if (InsertInpAcnt(_oldMedItemd) > 0)
+                            UpdateMedItem(_oldMedItemd, Convert.ToInt32(_oldMedItemd["AcntSeq"]));
+                    }
+                }
                 // Sets ChargeStatus to C. GetVisitNo and the VisitNo overload of GetNewInPatient
                 // exclude such stays afterwards. Succeeds only if at least one row changed.
                 int _updated = UpdateInPatient(VisitNo, "C");

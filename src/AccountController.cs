@@ -36,8 +36,19 @@ namespace BRARARIO.Common
                     // not undone here.
                     try
                     {
-                        // This reads row 0 of dtPtinp, dtMprice and dtDprice, so each of those
-                        // tables must hold at least one row when this line runs.
+                        dtPtinp = accMedItemd.GetPtinp(dr);
+                        dtMprice = accMedItemd.GetMprice(dr);
+                        // Rows without a master price or a price detail are skipped, as in the
+                        // per-visit run.
+                        if (dtMprice.Rows.Count == 0)
+                        {
+                            continue;
+                        }
+                        dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
+                        if (dtDprice.Rows.Count == 0)
+                        {
+                            continue;
+                        }
                         DataRow drInpAcnt = accMedItemd.GetOldMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0]);
                         // The drug row is marked with its account sequence only when the insert
                         // reports at least one affected row. A zero result leaves the drug row
@@ -621,6 +632,8 @@ namespace BRARARIO.Common
                 #region 特殊&治療
                 SpceiallyCare spc = new SpceiallyCare(OdbcIPDDB);
                 spc.TransferOutSpceiallyCare(OdbcIPDDB, sZone, ChartNo, VisitNo);
+                TreatRecordController trec = new TreatRecordController();
+                trec.TransferOutTreatRecord(OdbcIPDDB, sZone, ChartNo, VisitNo);
                 #endregion
                 Account transAcc = new Account(OdbcIPDDB);
                 return transAcc.TransferOutAccount(sZone, ChartNo, VisitNo, "N");
