@@ -21,7 +21,7 @@ start)
   chown postgres "$run" "$run/sock"
   pg "$bin/initdb" -D "$run/pg" -U postgres -A trust -E UTF8 --locale=C.UTF-8 -N > "$run/initdb.log"
   pg "$bin/pg_ctl" -D "$run/pg" -l "$run/pg.log" -w \
-     -o "-c listen_addresses=127.0.0.1 -p 55432 -k $run/sock -c fsync=off -c datestyle='ISO, MDY'" start > /dev/null
+     -o "-c listen_addresses=127.0.0.1 -p 55432 -k $run/sock -c fsync=off -c max_connections=1000 -c datestyle='ISO, MDY'" start > /dev/null
   psql=(pg "$bin/psql" -X -q -v ON_ERROR_STOP=1 -h "$run/sock" -p 55432 -U postgres)
   "${psql[@]}" -d template1 < dialect.sql
   for f in ../db/*.sql; do
