@@ -20,15 +20,15 @@ namespace BRARARIO.Common.Tests
         private static readonly DateTime Now = DateTime.Today.AddMinutes(1);
 
         private static void Hc(string sql, params object[] values) { TestDb.Run("HealthCare", sql, values); }
-        private static void Odbc(string sql, params object[] values) { TestDb.Run(Ipd, sql, values); }
+        private static void Ip(string sql, params object[] values) { TestDb.Run(Ipd, sql, values); }
 
         // An admission still in hospital: the visit number is also the chart number.
         private static void Visit(int no, string zone)
         {
             Hc("INSERT INTO VisitRecord VALUES (@p0, @p0, @p1, @p2, '2')", no, Admit, zone);
             Hc("INSERT INTO InPatient (VisitNo, DischargeTime, ChargeStatus, NhiAmt) VALUES (@p0, '2999-12-31', 'N', 999)", no);
-            Odbc("INSERT INTO ptinp VALUES (?, ?, 1, 'NS1', '0100', '', '2', 'D01', '', 0)", no, Admit);
-            Odbc("INSERT INTO ptinfo VALUES (?, ?)", no, new DateTime(1970, 1, 1));
+            Ip("INSERT INTO ptinp VALUES (?, ?, 1, 'NS1', '0100', '', '2', 'D01', '', 0)", no, Admit);
+            Ip("INSERT INTO ptinfo VALUES (?, ?)", no, new DateTime(1970, 1, 1));
         }
 
         private static void Code(string item, string oldCode, double saleRate, string doseUnit, int medType, string nhiCode)
@@ -39,8 +39,8 @@ namespace BRARARIO.Common.Tests
 
         private static void Price(string code, double amt)
         {
-            Odbc("INSERT INTO mprice SELECT ?, ?, '01', 'N', 'N', '', 0, '1' WHERE NOT EXISTS (SELECT 1 FROM mprice WHERE PriceCode = ?)", code, code, code);
-            Odbc("INSERT INTO Dprice SELECT ?, '2', '2020-01-01', ?, 0, ?, 'N', '', '', 'N' WHERE NOT EXISTS (SELECT 1 FROM Dprice WHERE PriceCode = ?)", code, amt, code, code);
+            Ip("INSERT INTO mprice SELECT ?, ?, '01', 'N', 'N', '', 0, '1' WHERE NOT EXISTS (SELECT 1 FROM mprice WHERE PriceCode = ?)", code, code, code);
+            Ip("INSERT INTO Dprice SELECT ?, '2', '2020-01-01', ?, 0, ?, 'N', '', '', 'N' WHERE NOT EXISTS (SELECT 1 FROM Dprice WHERE PriceCode = ?)", code, amt, code, code);
         }
 
         // One order with one item, both numbered no.
@@ -77,8 +77,8 @@ namespace BRARARIO.Common.Tests
             Price("CV1", 200);
             Price("37038", 300);
             // The day already holds an insured 05221 and a self-pay 37038 keep-time charge.
-            Odbc("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 1, '05221', ?, 'N', 50, 50, 1)", 740101, Admit, Day1.Date);
-            Odbc("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 2, '37038', ?, 'Y', 999, 999, 1)", 740101, Admit, Day1.Date);
+            Ip("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 1, '05221', ?, 'N', 50, 50, 1)", 740101, Admit, Day1.Date);
+            Ip("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 2, '37038', ?, 'Y', 999, 999, 1)", 740101, Admit, Day1.Date);
             Item(740101, 740101, 1362, "CARE-V1", 1, 2, Day1, 1);
 
             new MedAddCountController().TransferMedAddCount(Ipd, "CZ1");
