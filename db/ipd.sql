@@ -13,7 +13,7 @@ CREATE TABLE InpAcnt (ChartNo integer, CkInDate date, DuplicateNo integer, AcntS
   PRIMARY KEY (ChartNo, CkInDate, DuplicateNo, AcntSeq));
 CREATE TRIGGER empty_as_null BEFORE INSERT OR UPDATE ON InpAcnt FOR EACH ROW
   EXECUTE FUNCTION empty_as_null('rollbackacntseq', 'groupseq', 'execmunite', 'qtynumerator', 'qtydenominator', 'cashamt', 'avisodate');
-CREATE TABLE mprice (PriceCode char(12) PRIMARY KEY, PriceCode2 char(12), AcntNo char(3), hasemgadd char(1), haskidadd char(1),
+CREATE TABLE mprice (PriceCode varchar(12) PRIMARY KEY, PriceCode2 char(12), AcntNo char(3), hasemgadd char(1), haskidadd char(1),
   inpdrgcode char(10), minpriceqty integer, PriceType char(1));
 CREATE TABLE Dprice (PriceCode char(12), PtType char(1), EffectDate date, Amt numeric(12,2), AddAmt integer, hlpricecode char(12),
   IsSelf char(1), inpspreadcode char(12), inpspreadmethod char(1), hasdelete char(1));

@@ -26,6 +26,9 @@ namespace BRARARIO.Common
             _scCommand.Connection = _scConnection;
             _sdaDataAdapter = Factory.CreateDataAdapter();
             _scConnection.Open();
+            // Closed again at once, as after every call, so a handle that is never used holds no
+            // pooled connection (Npgsql, unlike SqlClient, does not take back abandoned ones).
+            _scConnection.Close();
             _Params = new Params(_scCommand);
         }
 
