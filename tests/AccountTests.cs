@@ -168,14 +168,20 @@ namespace BRARARIO.Common.Tests
             Price("P" + visit, 50);
             // take-home: MedType 1400-1499, TranCode 2, no treatment status, TotQty -2 days of three doses
             Item(visit, visit * 10 + 1, "P" + visit, medType: 1450, totQty: -2, tranCode: "2", status: "", usage: "ACCTID");
+            // and a treatment of today, settled only by the inpatient discharge
+            TestDb.Run("HealthCare", "INSERT INTO TreatRecord VALUES (@p0, @p1, @p2, @p3, 0, '', 1, 0, 0, 0, @p3, 'Y')", visit, visit, "T" + visit, DateTime.Now);
+            TestDb.Run("HealthCare", "INSERT INTO MedCodeSet VALUES (@p0, @p0, 1, '', 0, 0, 0, '2000-01-01', '2999-12-31', true, false, '')", "T" + visit);
+            Price("T" + visit, 30);
 
             Assert.True(outPt ? _acc.TransferOutAccountForOutPt("IPD", "Z8", visit.ToString(), visit.ToString())
                               : _acc.TransferOutAccount("IPD", "Z8", visit.ToString(), visit.ToString()));
 
-            DataRow r = Acnt(visit).Single();
+            Assert.Equal(outPt ? 0 : 1, Codes(visit).Count(c => c == "T" + visit));
+            Assert.Equal(outPt, Convert.ToInt32(Hc("SELECT AccountNo FROM TreatRecord WHERE TreatNo = @p0", visit)) == 0);
+            DataRow r = Acnt(visit).Single(a => a["PriceCode"].ToString().Trim() == "P" + visit);
             Assert.Equal("出院带回", r["Remark"].ToString());
             Assert.Equal(new[] { 6m, 300m }, new[] { r["TQty"], r["RealAmt"] }.Select(Convert.ToDecimal));
-            Assert.Equal(502, Convert.ToInt32(Hc("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", visit * 10 + 1)));
+            Assert.Equal(Convert.ToInt32(r["AcntSeq"]), Convert.ToInt32(Hc("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", visit * 10 + 1)));
             Assert.Equal("C", Hc("SELECT ChargeStatus FROM InPatient WHERE VisitNo = @p0", visit).ToString());
         }
 
