@@ -10,8 +10,8 @@ rm -rf .run/mail; mkdir -p .run
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$PWD/.run/mail" > .run/smtp.log 2>&1 &
 echo $! > .run/smtp.pid
 for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && break; sleep 0.1; done
-# HIS integration platform (WCF): HisPlatform/, answering from HisPlatform/HisPlatform.xml on 127.0.0.1:57790.
+# HIS integration platform (WCF): HisPlatform/, answering from HisPlatform/HisPlatform.xml on 127.0.0.1:17790.
 mkdir -p .run
-mono HisPlatform/bin/Debug/net48/HisPlatform.exe http://127.0.0.1:57790/HisPlatform.svc HisPlatform/HisPlatform.xml > .run/his-platform.log 2>&1 &
+mono HisPlatform/bin/Debug/net48/HisPlatform.exe http://127.0.0.1:17790/HisPlatform.svc HisPlatform/HisPlatform.xml > .run/his-platform.log 2>&1 &
 echo $! > .run/his-platform.pid
-for i in $(seq 100); do (exec 3<> /dev/tcp/127.0.0.1/57790) 2> /dev/null && break; sleep 0.1; done
+for i in $(seq 100); do (exec 3<> /dev/tcp/127.0.0.1/17790) 2> /dev/null && break; sleep 0.1; done

@@ -75,7 +75,7 @@ namespace BRARARIO.Common.Tests
             Visit(740101, "CZ1");
             Code("CARE-V1", "CV1", 1, "vial", -1000, "");
             Price("CV1", 200);
-            Price("37038", 300);
+            Price("37038", 10); // the keep-time price AccountTests also sets
             // The day already holds an insured 05221 and a self-pay 37038 keep-time charge.
             Ip("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 1, '05221', ?, 'N', 50, 50, 1)", 740101, Admit, Day1.Date);
             Ip("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 2, '37038', ?, 'Y', 999, 999, 1)", 740101, Admit, Day1.Date);
@@ -83,7 +83,7 @@ namespace BRARARIO.Common.Tests
 
             new MedAddCountController().TransferMedAddCount(Ipd, "CZ1");
 
-            Assert.Equal(new[] { "1 05221 1 50", "2 37038 1 300", "504 CV1 2 400" }, Acnt(740101));
+            Assert.Equal(new[] { "1 05221 1 50", "2 37038 1 10", "504 CV1 2 400" }, Acnt(740101));
             Assert.Equal("N", TestDb.Query(Ipd, "SELECT IsSelf FROM InpAcnt WHERE ChartNo = ? AND AcntSeq = 2", 740101).Rows[0][0].ToString());
             Assert.Equal(504, HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", 740101));
             Assert.Equal(1, TestDb.Query(Ipd, "SELECT * FROM Dstatud WHERE ChartNo = ? AND SheetType = 'Z'", 740101).Rows.Count);

@@ -33,8 +33,8 @@ namespace BRARARIO.Common.Tests
         public void ALogErrorServiceGetsOneHandlerOnEveryChannelDispatcher()
         {
             ServiceHost host = new ServiceHost(typeof(EchoService));
-            host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), "http://127.0.0.1:57792/Echo");
-            host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), "http://127.0.0.1:57793/Echo");
+            host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), "http://127.0.0.1:17792/Echo");
+            host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), "http://127.0.0.1:17793/Echo");
             // Mono does not apply service-behaviour attributes of the service type itself; add them as .NET does.
             foreach (IServiceBehavior behavior in typeof(EchoService).GetCustomAttributes(typeof(IServiceBehavior), true))
             {
