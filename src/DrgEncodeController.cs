@@ -137,18 +137,18 @@ namespace BRARARIO.Common
         }
 
         /// <summary>
-        /// PayAmount is Weight times 37230 times (0.071 plus ChildAdd), rounded to 2 places. For
-        /// example, weight 1.2 with ChildAdd 0.1 gives 1.2 × 37230 × 0.171 = 7639.60.
+        /// PayAmount is Weight times 37230 times (1.071 plus ChildAdd), rounded to 2 places. For
+        /// example, weight 1.2 with ChildAdd 0.1 gives 1.2 × 37230 × 1.171 = 52315.60.
         /// </summary>
         public decimal GetPayAmount(decimal ChildAdd, decimal Weight)
         {
-            decimal PayAmount = Weight * decimal.Parse("37230") * (decimal.Parse("0.071") + ChildAdd);
+            decimal PayAmount = Weight * decimal.Parse("37230") * (decimal.Parse("1.071") + ChildAdd);
             return decimal.Round(PayAmount, 2);
         }
 
         /// <summary>
         /// Inside the limits the fixed DRG amount is paid. Above MaxAmount the fixed amount is paid
-        /// plus 80% of the excess. For example, 7639.60 + (120000 − 100000) × 0.8 = 23639.60.
+        /// plus 80% of the excess. For example, 52315.60 + (120000 − 100000) × 0.8 = 68315.60.
         /// Otherwise the insured total itself is paid.
         /// </summary>
         private static decimal GetPayPoint(decimal PayAmount, decimal NhiAmount, decimal MaxAmount, decimal MinAmount)

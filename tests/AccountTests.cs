@@ -87,8 +87,8 @@ namespace BRARARIO.Common.Tests
             AssertPosted(3001, "P3001");
             Assert.Equal(2, Convert.ToInt32(TestDb.Query("IPD", "SELECT NextAcntSeq FROM ptinp WHERE ChartNo = ?", 3001).Rows[0][0]));
             Assert.Equal(100m, Convert.ToDecimal(Hc("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 3001)));
-            // weight 1 x 37230 x 0.071 = 2643.33, the total lying between MinAmount and MaxAmount
-            Assert.Equal(2643, Convert.ToInt32(Hc("SELECT PayAmount FROM DrgRecord WHERE VisitNo = @p0", "3001")));
+            // weight 1 x 37230 x 1.071 = 39873.33, the total lying between MinAmount and MaxAmount
+            Assert.Equal(39873, Convert.ToInt32(Hc("SELECT PayAmount FROM DrgRecord WHERE VisitNo = @p0", "3001")));
         }
 
         [Fact]
@@ -120,7 +120,7 @@ namespace BRARARIO.Common.Tests
 
             AssertPosted(5001, "P5001");
             Assert.Equal(100m, Convert.ToDecimal(Hc("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 5001)));
-            Assert.Equal(2643, Convert.ToInt32(Hc("SELECT PayAmount FROM DrgRecord WHERE VisitNo = @p0", "5001")));
+            Assert.Equal(39873, Convert.ToInt32(Hc("SELECT PayAmount FROM DrgRecord WHERE VisitNo = @p0", "5001")));
         }
 
         [Fact]

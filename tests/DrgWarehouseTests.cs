@@ -162,8 +162,8 @@ namespace BRARARIO.Common.Tests
         }
 
         [Theory]
-        [InlineData("J16-1", 50000, 3172)]   // inside the limits: the DRG amount, 1.2 x 37230 x 0.071
-        [InlineData("J16-2", 120000, 19172)] // above MaxAmount: plus 80% of the excess
+        [InlineData("J16-1", 50000, 47848)]  // inside the limits: the DRG amount, 1.2 x 37230 x 1.071
+        [InlineData("J16-2", 120000, 63848)] // above MaxAmount: plus 80% of the excess
         [InlineData("J16-3", 1000, 1000)]    // at MinAmount: the insured total
         public void UpdatePayPointRepricesTheLatestDrgRecordOfTheVisit(string visitNo, int amount, int payAmount)
         {
@@ -196,7 +196,7 @@ namespace BRARARIO.Common.Tests
         [Fact]
         public void GetPayAmountAddsTheChildRateToTheBaseRate()
         {
-            Assert.Equal(7639.60m, new DrgEncodeController("-1").GetPayAmount(0.1m, 1.2m));
+            Assert.Equal(52315.60m, new DrgEncodeController("-1").GetPayAmount(0.1m, 1.2m));
         }
     }
 }
