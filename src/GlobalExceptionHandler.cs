@@ -29,7 +29,7 @@ namespace BRARARIO.Common
         {
             string errMessage = ex.Message + "\r\n" + ex.StackTrace;
             SILogUtil.Error(errMessage);
-            FaultException exception = new FaultException(string.Format("WCF 服务出错 {0}", ex.Message));
+            FaultException exception = new FaultException(new FaultReason(string.Format("WCF 服务出错 {0}", ex.Message)), new FaultCode("Sender"));
             MessageFault messageFault = exception.CreateMessageFault();
             fault = Message.CreateMessage(version, messageFault, exception.Action);
         }

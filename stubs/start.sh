@@ -9,6 +9,8 @@ bash db.sh start    # PostgreSQL + dialect proxy for the SQL Server and Informix
 rm -rf .run/mail; mkdir -p .run
 /usr/bin/python3 -m aiosmtpd -n -l 127.0.0.1:25 -c aiosmtpd.handlers.Mailbox "$PWD/.run/mail" > .run/smtp.log 2>&1 &
 echo $! > .run/smtp.pid
+# Mail.Send(Subject, Message[, To]) sends through the fixed host mail.example: point it at this machine.
+grep -q '^127.0.0.1 mail.example$' /etc/hosts || echo '127.0.0.1 mail.example' >> /etc/hosts
 for _ in $(seq 50); do (exec 3<>/dev/tcp/127.0.0.1/25) 2>/dev/null && break; sleep 0.1; done
 # HIS integration platform (WCF): HisPlatform/, answering from HisPlatform/HisPlatform.xml on 127.0.0.1:17790.
 mkdir -p .run

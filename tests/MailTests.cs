@@ -47,6 +47,18 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
+        public void SendWithTheFixedHostReachesTheRecipient()
+        {
+            string subject = Guid.NewGuid().ToString();
+            Mail.Send(subject, "discharge list ready", "ward@example.org");
+
+            string text = Received(subject);
+
+            Assert.Contains("X-RcptTo: ward@example.org", text);
+            Assert.Contains("\n\ndischarge list ready\n", text);
+        }
+
+        [Fact]
         public void SendMailAndSendHtmlMailCarryBodyAndContentType()
         {
             string subject = Guid.NewGuid().ToString();

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
-using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
 using BRARARIO.Common;
@@ -29,18 +28,27 @@ namespace BRARARIO.Common.Tests
     // J18: the global WCF error handler of services deriving from ALogError.
     public class WcfFaultTests
     {
-        [Fact]
-        public void ALogErrorServiceGetsOneHandlerOnEveryChannelDispatcher()
+        // Opens a host of EchoService on the given addresses.
+        private static ServiceHost Open(params string[] addresses)
         {
             ServiceHost host = new ServiceHost(typeof(EchoService));
-            host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), "http://127.0.0.1:17792/Echo");
-            host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), "http://127.0.0.1:17793/Echo");
+            foreach (string address in addresses)
+            {
+                host.AddServiceEndpoint(typeof(IEchoService), new BasicHttpBinding(), address);
+            }
             // Mono does not apply service-behaviour attributes of the service type itself; add them as .NET does.
             foreach (IServiceBehavior behavior in typeof(EchoService).GetCustomAttributes(typeof(IServiceBehavior), true))
             {
                 host.Description.Behaviors.Add(behavior);
             }
             host.Open();
+            return host;
+        }
+
+        [Fact]
+        public void ALogErrorServiceGetsOneHandlerOnEveryChannelDispatcher()
+        {
+            ServiceHost host = Open("http://127.0.0.1:17792/Echo", "http://127.0.0.1:17793/Echo");
             try
             {
                 Assert.Equal(2, host.ChannelDispatchers.Count);
@@ -55,27 +63,24 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
-        public void HandlerLogsTheStackTraceAndProvidesAFault()
+        public void ClientOfAThrowingOperationGetsTheFaultAndTheErrorIsLogged()
         {
-            Exception error = null;
+            ServiceHost host = Open("http://127.0.0.1:17792/Echo");
             try
             {
-                new EchoService().Echo("ward 3");
+                IEchoService client = new ChannelFactory<IEchoService>(new BasicHttpBinding(), "http://127.0.0.1:17792/Echo").CreateChannel();
+
+                FaultException fault = Assert.Throws<FaultException>(() => client.Echo("ward 3"));
+
+                Assert.Equal("WCF 服务出错 echo failed for ward 3", fault.Reason.ToString());
+                MemoryAppender memory = (MemoryAppender)log4net.LogManager.GetRepository().GetAppenders().First(a => a.Name == "Memory");
+                string logged = memory.GetEvents().Last(e => e.RenderedMessage.StartsWith("echo failed for ward 3")).RenderedMessage;
+                Assert.Contains("EchoService.Echo", logged);
             }
-            catch (Exception ex)
+            finally
             {
-                error = ex;
+                host.Close();
             }
-            GlobalExceptionHandler handler = new GlobalExceptionHandler();
-            Message fault = null;
-
-            Assert.True(handler.HandleError(error));
-            handler.ProvideFault(error, MessageVersion.Soap11, ref fault);
-
-            Assert.True(fault.IsFault);
-            MemoryAppender memory = (MemoryAppender)log4net.LogManager.GetRepository().GetAppenders().First(a => a.Name == "Memory");
-            string logged = memory.GetEvents().Last(e => e.RenderedMessage.StartsWith("echo failed for ward 3")).RenderedMessage;
-            Assert.Contains(error.StackTrace, logged);
         }
     }
 }
