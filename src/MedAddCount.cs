@@ -1070,10 +1070,10 @@ namespace BRARARIO.Common
             {
                 Account ac = new Account(OdbcIPDDB);
                 DataTable MedordDt= GetNewOutAddMedItemd(sZone, VisitNo);
-                // iNhiAmt stays 0 here, so UpdatePayPoint always receives 0. MedordDt is read but
-                // not used further.
-                double iNhiAmt = 0;
-                //用SP重算iNhiAmt更新；
+                // The discharge day's supplies are billed through the per-visit loop.
+                new MedAddCountController().TransferMedAddCount(OdbcIPDDB, sZone, ChartNo, VisitNo, MedordDt);
+                //重算iNhiAmt更新；
+                double iNhiAmt = ac.GetHlTotAmt(ac.GetPtinp(ac.GetNewInPatient(sZone, VisitNo).Rows[0]).Rows[0]);
                 Int32 InhiAmt = ac.UpdateInPatientNhiAmt(VisitNo,iNhiAmt); 
                 //傳值iPayPoint給DRG
                 DrgEncodeController Drg = new DrgEncodeController(VisitNo);

@@ -204,11 +204,19 @@ namespace BRARARIO.Common
         //20061025
         public bool TransferMedAddCount(string OdbcIPDDB, string sZone, string ChartNo, string VisitNo)
         {
+            return TransferMedAddCount(OdbcIPDDB, sZone, ChartNo, VisitNo, null);
+        }
+        /// <summary>
+        /// Bills the given supply rows; null bills the visit's unbilled supplies used before today.
+        /// </summary>
+        public bool TransferMedAddCount(string OdbcIPDDB, string sZone, string ChartNo, string VisitNo, DataTable MedItem)
+        {
             try
             {
                 MedAddCount objMedAddCount = new MedAddCount(OdbcIPDDB);
                 Account objAccount = new Account(OdbcIPDDB);
-                DataTable MedItem = objMedAddCount.GetNewAddMedItemd(sZone, VisitNo);
+                if (MedItem == null)
+                    MedItem = objMedAddCount.GetNewAddMedItemd(sZone, VisitNo);
                 foreach (DataRow row in MedItem.Rows)
                 {
                     try

@@ -90,9 +90,12 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
-        public void SuppliesVisitRunChargesByAddCountThresholdThenDischargeClearsInsuredTotal()
+        public void SuppliesVisitRunChargesByAddCountThresholdThenDischargeBillsTodayAndRefreshesInsuredTotal()
         {
             Visit(740201, "CZ2");
+            // The insured total stays below MinAmount, so the DRG pay point is the total itself.
+            Hc("INSERT INTO Drg (DrgCode, MdcCode, Weight, DivType, MaxAmount, MinAmount) VALUES ('CZ2', '01', 1, 'M', 100000, 1000)");
+            Hc("INSERT INTO DrgRecord (VisitNo, BirthDay, DrgCode, PayAmount) VALUES (@p0, '1980-01-01', 'CZ2', 5000)", "740201");
             // Half a sale unit a use: the first use buys a whole unit, the second uses up the rest
             // (grouped under the first charge), the third buys a new unit.
             Code("CARE-S1", "CS1", 0.5, "pc", 0, "");
@@ -101,6 +104,8 @@ namespace BRARARIO.Common.Tests
             {
                 Item(740201 + i, 740201, 1100, "CARE-S1", 1, 1, Day1.AddHours(i));
             }
+            // A whole unit used on the discharge day: the visit run leaves it for the discharge.
+            Item(740204, 740201, 1100, "CARE-S1", 2, 2, Now);
 
             Assert.True(new MedAddCountController().TransferMedAddCount(Ipd, "CZ2", "740201", "740201"));
 
@@ -113,7 +118,10 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(new[] { 501, 502, 503 }, Enumerable.Range(740201, 3).Select(n => HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", n)));
 
             Assert.True(new MedAddCountController().TransferOutMedAddCount(Ipd, "CZ2", "740201", "740201"));
-            Assert.Equal(0, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740201));
+            Assert.Equal(new[] { "501 CS1 1 80", "502 CS1 0 0", "503 CS1 1 80", "504 CS1 1 80" }, Acnt(740201));
+            Assert.Equal(504, HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", 740204));
+            Assert.Equal(240, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740201));
+            Assert.Equal(240, Convert.ToInt32(TestDb.Query("HealthCare", "SELECT PayAmount FROM DrgRecord WHERE VisitNo = @p0", "740201").Rows[0][0]));
         }
 
         [Fact]
