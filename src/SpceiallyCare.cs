@@ -1579,11 +1579,14 @@ namespace BRARARIO.Common
                             else
                             {
 
-                                // The day is already billed. The day total is recomputed without
-                                // the today cut-off, a row is rebuilt, and the new items are
-                                // stamped with that row's sequence. No entry is inserted on this
-                                // path, so the stamped sequence can differ from the entry already
-                                // on file for the day.
+                                // The day is already billed. Its entries are reversed, the day
+                                // total is recomputed without the today cut-off, a row is rebuilt
+                                // and inserted, and the items are stamped with its sequence.
+                                foreach (DataRow drAcnt in SelectInpAcnt(dr).Rows)
+                                {
+                                    acc.InsertInpAcnt(GetInpAcnt(drAcnt));
+                                    UpdateMedItem(VisitNo, Convert.ToInt32(drAcnt["AcntSeq"].ToString().Trim()), PriceCode[i].ToString().Trim());
+                                }
                                 DataTable dtTemp_SumA = GetNewSumCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(a["RealTreatDate"]));
 
 
@@ -1604,9 +1607,12 @@ namespace BRARARIO.Common
                                 dr = GetOldMedItemd(dtTemp2A.Rows[0], dtTemp2.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
 
                                 //新申報改為傳整筆申報合併加總的資料
-                                foreach (DataRow drItem in dtTemp2A.Rows)
+                                if (acc.InsertInpAcnt(dr) > 0)
                                 {
-                                    acc.UpdateMedItem(drItem, Convert.ToInt32(dr["AcntSeq"].ToString()));
+                                    foreach (DataRow drItem in dtTemp2A.Rows)
+                                    {
+                                        acc.UpdateMedItem(drItem, Convert.ToInt32(dr["AcntSeq"].ToString()));
+                                    }
                                 }
 
                             }//if (GetPriceUseTqty(dtTemp2.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) == 0)

@@ -125,7 +125,7 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
-        public void SpecialCarePostsDaysBeforeTodayThenTodayAtDischarge()
+        public void SpecialCarePostsDaysBeforeTodayThenTodayAndRebillsLateDayAtDischarge()
         {
             Visit(740301, "CZ3");
             Code("CARE-C1", "", 1, "", 0, "57003C");
@@ -134,15 +134,18 @@ namespace BRARARIO.Common.Tests
             Item(740301, 740301, 6000, "CARE-C1", 1, 2, Day1);
             Item(740302, 740301, 6000, "CARE-C1", 1, 5, Day1.AddHours(1));
             Item(740303, 740301, 6000, "CARE-C1", 1, 2, Now);
+            Item(740304, 740301, 6000, "CARE-C1", 1, 2, Day1.AddDays(1));
 
             Assert.True(new SpceiallyCareController().TransferSpceiallyCare(Ipd, "CZ3", "740301", "740301"));
-            Assert.Equal(new[] { "501 57004 1 500" }, Acnt(740301));
-            Assert.Equal(500, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
+            Assert.Equal(new[] { "501 57004 1 500", "502 57003 2 200" }, Acnt(740301));
+            Assert.Equal(700, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
+            // A late unit on the second day, already billed for two: reversed and rebuilt for three.
+            Item(740305, 740301, 6000, "CARE-C1", 1, 1, Day1.AddDays(1).AddHours(1));
 
             Assert.True(new SpceiallyCare(Ipd).TransferOutSpceiallyCare(Ipd, "CZ3", "740301", "740301"));
-            Assert.Equal(new[] { "501 57004 1 500", "502 57003 2 200" }, Acnt(740301));
-            Assert.Equal(new[] { 501, 501, 502 }, Enumerable.Range(740301, 3).Select(n => HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", n)));
-            Assert.Equal(700, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
+            Assert.Equal(new[] { "501 57004 1 500", "502 57003 2 200 503", "503 57003 -2 -200 502", "504 57003 3 300", "505 57003 2 200" }, Acnt(740301));
+            Assert.Equal(new[] { 501, 501, 505, 504, 504 }, Enumerable.Range(740301, 5).Select(n => HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", n)));
+            Assert.Equal(1000, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
         }
 
         [Fact]
