@@ -90,9 +90,12 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
-        public void SuppliesVisitRunChargesByAddCountThresholdThenDischargeClearsInsuredTotal()
+        public void SuppliesVisitRunChargesByAddCountThresholdThenDischargeBillsTodayAndRefreshesInsuredTotal()
         {
             Visit(740201, "CZ2");
+            // The insured total stays below MinAmount, so the DRG pay point is the total itself.
+            Hc("INSERT INTO Drg (DrgCode, MdcCode, Weight, DivType, MaxAmount, MinAmount) VALUES ('CZ2', '01', 1, 'M', 100000, 1000)");
+            Hc("INSERT INTO DrgRecord (VisitNo, BirthDay, DrgCode, PayAmount) VALUES (@p0, '1980-01-01', 'CZ2', 5000)", "740201");
             // Half a sale unit a use: the first use buys a whole unit, the second uses up the rest
             // (grouped under the first charge), the third buys a new unit.
             Code("CARE-S1", "CS1", 0.5, "pc", 0, "");
@@ -101,6 +104,8 @@ namespace BRARARIO.Common.Tests
             {
                 Item(740201 + i, 740201, 1100, "CARE-S1", 1, 1, Day1.AddHours(i));
             }
+            // A whole unit used on the discharge day: the visit run leaves it for the discharge.
+            Item(740204, 740201, 1100, "CARE-S1", 2, 2, Now);
 
             Assert.True(new MedAddCountController().TransferMedAddCount(Ipd, "CZ2", "740201", "740201"));
 
@@ -113,11 +118,14 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(new[] { 501, 502, 503 }, Enumerable.Range(740201, 3).Select(n => HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", n)));
 
             Assert.True(new MedAddCountController().TransferOutMedAddCount(Ipd, "CZ2", "740201", "740201"));
-            Assert.Equal(0, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740201));
+            Assert.Equal(new[] { "501 CS1 1 80", "502 CS1 0 0", "503 CS1 1 80", "504 CS1 1 80" }, Acnt(740201));
+            Assert.Equal(504, HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", 740204));
+            Assert.Equal(240, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740201));
+            Assert.Equal(240, Convert.ToInt32(TestDb.Query("HealthCare", "SELECT PayAmount FROM DrgRecord WHERE VisitNo = @p0", "740201").Rows[0][0]));
         }
 
         [Fact]
-        public void SpecialCarePostsDaysBeforeTodayThenTodayAtDischarge()
+        public void SpecialCarePostsDaysBeforeTodayThenTodayAndRebillsLateDayAtDischarge()
         {
             Visit(740301, "CZ3");
             Code("CARE-C1", "", 1, "", 0, "57003C");
@@ -126,15 +134,18 @@ namespace BRARARIO.Common.Tests
             Item(740301, 740301, 6000, "CARE-C1", 1, 2, Day1);
             Item(740302, 740301, 6000, "CARE-C1", 1, 5, Day1.AddHours(1));
             Item(740303, 740301, 6000, "CARE-C1", 1, 2, Now);
+            Item(740304, 740301, 6000, "CARE-C1", 1, 2, Day1.AddDays(1));
 
             Assert.True(new SpceiallyCareController().TransferSpceiallyCare(Ipd, "CZ3", "740301", "740301"));
-            Assert.Equal(new[] { "501 57004 1 500" }, Acnt(740301));
-            Assert.Equal(500, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
+            Assert.Equal(new[] { "501 57004 1 500", "502 57003 2 200" }, Acnt(740301));
+            Assert.Equal(700, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
+            // A late unit on the second day, already billed for two: reversed and rebuilt for three.
+            Item(740305, 740301, 6000, "CARE-C1", 1, 1, Day1.AddDays(1).AddHours(1));
 
             Assert.True(new SpceiallyCare(Ipd).TransferOutSpceiallyCare(Ipd, "CZ3", "740301", "740301"));
-            Assert.Equal(new[] { "501 57004 1 500", "502 57003 2 200" }, Acnt(740301));
-            Assert.Equal(new[] { 501, 501, 502 }, Enumerable.Range(740301, 3).Select(n => HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", n)));
-            Assert.Equal(700, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
+            Assert.Equal(new[] { "501 57004 1 500", "502 57003 2 200 503", "503 57003 -2 -200 502", "504 57003 3 300", "505 57003 2 200" }, Acnt(740301));
+            Assert.Equal(new[] { 501, 501, 505, 504, 504 }, Enumerable.Range(740301, 5).Select(n => HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", n)));
+            Assert.Equal(1000, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740301));
         }
 
         [Fact]
