@@ -11,7 +11,7 @@ bash stubs/start.sh
 
 runner=$(find "${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3" -name xunit.console.exe -path '*net48*' | head -1)
 set +e
-mono "$runner" tests/bin/Debug/net48/BRARARIO.Common.Tests.dll -noshadow | tee tests/bin/xunit.log
+LOCPATH=$PWD/stubs/.run/locale LANG=zh_TW.BIG5 mono "$runner" tests/bin/Debug/net48/BRARARIO.Common.Tests.dll -noshadow | tee tests/bin/xunit.log
 status=${PIPESTATUS[0]}
 set -e
 total=$(grep -o 'Total: [0-9]*, Errors: [0-9]*, Failed: [0-9]*' tests/bin/xunit.log | tail -1 | tr -dc '0-9,' )

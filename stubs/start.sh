@@ -15,3 +15,5 @@ mkdir -p .run
 mono HisPlatform/bin/Debug/net48/HisPlatform.exe http://127.0.0.1:17790/HisPlatform.svc HisPlatform/HisPlatform.xml > .run/his-platform.log 2>&1 &
 echo $! > .run/his-platform.pid
 for i in $(seq 100); do (exec 3<> /dev/tcp/127.0.0.1/17790) 2> /dev/null && break; sleep 0.1; done
+# Big5 locale (code page 950, the library's hosts' Encoding.Default) for mono with LOCPATH=stubs/.run/locale LANG=zh_TW.BIG5.
+mkdir -p .run/locale && localedef -i zh_TW -f BIG5 .run/locale/zh_TW.BIG5

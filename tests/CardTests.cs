@@ -24,7 +24,7 @@ namespace BRARARIO.Common.Tests
 
         private void Card(string file, params string[] fields)
         {
-            File.WriteAllText(Path.Combine(_card, file), string.Concat(fields));
+            File.WriteAllText(Path.Combine(_card, file), string.Concat(fields), Encoding.Default);
         }
 
         private string Given(string file)

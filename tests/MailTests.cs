@@ -24,7 +24,7 @@ namespace BRARARIO.Common.Tests
                 if (Directory.Exists(MailDir))
                 {
                     string found = Directory.GetFiles(MailDir)
-                        .Select(f => File.ReadAllText(f, Encoding.UTF8).Replace("\r\n", "\n"))
+                        .Select(f => File.ReadAllText(f, Encoding.Default).Replace("\r\n", "\n"))
                         .FirstOrDefault(t => t.Contains(subject));
                     if (found != null) return found;
                 }
@@ -56,8 +56,8 @@ namespace BRARARIO.Common.Tests
             string plain = Received(subject + " plain");
             string html = Received(subject + " html");
 
-            Assert.Contains("Content-Type: text/plain", plain);
-            Assert.Contains(Convert.ToBase64String(Encoding.Default.GetBytes("plain body")), plain);
+            Assert.Contains("Content-Type: text/plain; charset=big5", plain);
+            Assert.Contains("\n\nplain body", plain);
             Assert.Contains("Content-Type: text/html", html);
             Assert.Contains("\n\n<b>html body</b>", html);
         }
