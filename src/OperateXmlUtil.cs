@@ -41,7 +41,7 @@ namespace BRARARIO.Common
         public static XmlNode GetSiteNode(string siteName, string siteNo, string empCode)
         {
             //  組成配置檔的所在路徑字串
-            string configPath = string.Format(@"{0}\{1}{2}.xml", DefaultPath, siteName, siteNo);
+            string configPath = Path.Combine(DefaultPath, siteName + siteNo + ".xml");
             //  設定檔『不存在』
             try
             {
@@ -136,7 +136,7 @@ namespace BRARARIO.Common
         public static string GetConfigPath(string siteName, string siteNo)
         {
             //  組成配置檔的所在路徑字串
-            string configPath = string.Format(@"{0}\{1}{2}.xml", DefaultPath, siteName, siteNo);
+            string configPath = Path.Combine(DefaultPath, siteName + siteNo + ".xml");
             return configPath;
         }
 

@@ -118,12 +118,6 @@ namespace BRARARIO.Common
         public static string StrFromBase64(string base64Str)
         {
             string result = Encoding.UTF8.GetString(Convert.FromBase64String(base64Str.Replace('*', '=').Replace('-', '+').Replace('\\', '/')));
-            // Strips trailing '=' from the decoded text itself, not from the padding, so text that
-            // ends in '=' loses it.
-            while (result.Length > 0 && result.Substring(result.Length - 1) == "=")
-            {
-                result = result.TrimEnd(new char[] { '=' });
-            }
             return result;
         }
 

@@ -27,7 +27,7 @@ namespace BRARARIO.Common
                 System.Text.StringBuilder _String = new System.Text.StringBuilder();
                 for (int i = 0; i < _Strings.Count; i++)
                 {
-                    _String.Append(_Strings[i].ToString().Trim() + "\r\n");
+                    _String.Append(_Strings[i].ToString().TrimEnd(' ') + "\r\n");
                 }
                 return _String.ToString();
             }
@@ -173,13 +173,11 @@ namespace BRARARIO.Common
                         S1 = SArr[i];
                         while (GetLength(S1.ToString()) > PageW)
                         {
-                            // Decoding ANSI bytes as ASCII turns each lead byte into an extra
-                            // character, so j is the count of double-byte characters and the cut
-                            // is shortened to keep the line within PageW columns.
-                            j = Encoding.ASCII.GetString(Encoding.Default.GetBytes(S1.Substring(0, PageW))).Length;
-                            j = j - S1.Substring(0, PageW).Length;
-                            sArr.Add(S1.Substring(0, PageW - j));
-                            S1 = S1.Substring(PageW - j, S1.Length - PageW + j);
+                            // Cuts at the most characters whose GetLength fits in PageW columns.
+                            j = Math.Min(PageW, S1.Length);
+                            while (GetLength(S1.Substring(0, j)) > PageW) j--;
+                            sArr.Add(S1.Substring(0, j));
+                            S1 = S1.Substring(j, S1.Length - j);
                         }
                         sArr.Add(S1.Substring(0, S1.Length));
                     }

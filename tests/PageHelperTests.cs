@@ -114,7 +114,7 @@ namespace BRARARIO.Common.Tests
             page.PrintCol(1, "A4");
             page.SetPageHeader();
 
-            Assert.Equal("病歷號\r\nA1  B1\r\nabcdefghijklmnopq\r\n病歷號\r\nrstuvwxy\r\nA2\r\n病歷號\r\nA3\r\nA4\r\n\r\n", page.Text);
+            Assert.Equal("病歷號\r\nA1  B1\r\n  abcdefghijklmnopq\r\n病歷號\r\n  rstuvwxy\r\nA2\r\n病歷號\r\nA3\r\nA4\r\n\f\r\n", page.Text);
         }
 
         [Fact]
@@ -123,7 +123,16 @@ namespace BRARARIO.Common.Tests
             Stylize page = new Stylize(10);
             page.PrintTxt(1, "123456789\r\n\r\nab");
 
-            Assert.Equal("123456789\r\nab\r\n\r\n", page.Text);
+            Assert.Equal("123456789\r\nab\r\n\f\r\n", page.Text);
+        }
+
+        [Fact]
+        public void StylizePrintTxtWrapsAChineseRemarkWithinTheColumnInBig5Widths()
+        {
+            Stylize page = new Stylize(10);
+            page.PrintTxt(2, "病人a姓名王小明");
+
+            Assert.Equal(" 病人a姓\r\n 名王小明\r\n\f\r\n", page.Text);
         }
 
         [Fact]
@@ -152,6 +161,19 @@ namespace BRARARIO.Common.Tests
                 Assert.False(OperateXmlUtil.InsertNodeAttribute(path, site.SelectSingleNode("Zone").FirstChild, "x", "y"));
 
                 Assert.Equal("<EmpB02><Zone>2</Zone></EmpB02>", OperateXmlUtil.GetRootNode(path).InnerXml);
+            });
+        }
+
+        [Fact]
+        public void OperateXmlUtilKeepsTwoUsersSettingsInOneSiteFile()
+        {
+            InSettingsFolder(() =>
+            {
+                string path = OperateXmlUtil.GetConfigPath("Stock", "01");
+                Assert.True(OperateXmlUtil.InsertNode(path, OperateXmlUtil.GetSiteNode("Stock", "01", "A01"), "Printer", "LPT1"));
+                Assert.True(OperateXmlUtil.InsertNode(path, OperateXmlUtil.GetSiteNode("Stock", "01", "B02"), "Printer", "LPT2"));
+
+                Assert.Equal("<EmpA01><Printer>LPT1</Printer></EmpA01><EmpB02><Printer>LPT2</Printer></EmpB02>", OperateXmlUtil.GetRootNode(path).InnerXml);
             });
         }
 

@@ -65,7 +65,7 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(0, StrHelper.TryParseByInt32("x"));
             Assert.False(StrHelper.CheckInt("12a"));
             Assert.Equal("2018", StrHelper.SubString("20180308", "03"));
-            Assert.Equal("a", StrHelper.StrFromBase64(StrHelper.StrToBase64("a=")));
+            Assert.Equal("EmpCode=A01#Password=", StrHelper.StrFromBase64(StrHelper.StrToBase64("EmpCode=A01#Password=")));
         }
 
         [Fact]
