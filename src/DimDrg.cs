@@ -155,7 +155,7 @@ namespace BRARARIO.Common
             }
             catch
             {
-                return 0;
+                throw;
             }
         }
     }

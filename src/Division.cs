@@ -90,7 +90,7 @@ namespace BRARARIO.Common
             }
             catch
             {
-                return 0;
+                throw;
             }
         }
 

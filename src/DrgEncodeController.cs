@@ -5,13 +5,13 @@ using System.Data.Odbc;
 namespace BRARARIO.Common
 {
     /// <summary>
-    /// Recalculates the payment points of the newest DRG record for one visit. The connection and
-    /// visit number are static, so every instance shares them and the latest constructor call wins.
+    /// Recalculates the payment points of the newest DRG record for one visit. The connection is
+    /// static and shared by every instance; the visit number belongs to each instance.
     /// </summary>
     public class DrgEncodeController
     {
         private static Sql _Sql;
-        private static string _VisitNo;
+        private string _VisitNo;
 
         public DrgEncodeController(string VisitNo)
         {
@@ -171,7 +171,7 @@ namespace BRARARIO.Common
             return NhiPoint;
         }
 
-        private static DataTable GetDrgInfo()
+        private DataTable GetDrgInfo()
         {
             try
             {

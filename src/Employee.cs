@@ -86,8 +86,8 @@ namespace BRARARIO.Common
         }
 
         /// <summary>
-        /// Returns the number of warehouse rows matching both EmpNo and EmpCode; any error also
-        /// yields 0, so a failed lookup reads as "not present".
+        /// Returns the number of warehouse rows matching both EmpNo and EmpCode; an error is thrown
+        /// to the caller, so a failed lookup does not read as "not present".
         /// </summary>
         public int SelectEmployee(DataRow Employee)
         {
@@ -109,7 +109,7 @@ namespace BRARARIO.Common
             }
             catch
             {
-                return 0;
+                throw;
             }
         }
 

@@ -176,6 +176,20 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(new object[] { 0, payAmount }, new[] { rows.Rows[0][0], rows.Rows[1][0] });
         }
 
+        [Fact]
+        public void UpdatePayPointRepricesItsOwnVisitWhenAnotherControllerWasCreatedAfterIt()
+        {
+            TestDb.Run("HealthCare", "INSERT INTO Drg (DrgCode, MdcCode, DivType, Weight, MaxAmount, MinAmount) VALUES ('J24A', '05', 'M', 1.2, 100000, 1000)");
+            TestDb.Run("HealthCare", "INSERT INTO DrgRecord (VisitNo, BirthDay, DrgCode, PayAmount) VALUES ('24001', '1980-01-01', 'J24A', 0), ('24002', '1980-01-01', 'J24A', 0)");
+            DrgEncodeController first = new DrgEncodeController("24001");
+            new DrgEncodeController("24002");
+
+            first.UpdatePayPoint(50000);
+
+            DataTable rows = TestDb.Query("HealthCare", "SELECT PayAmount FROM DrgRecord WHERE VisitNo IN ('24001', '24002') ORDER BY VisitNo");
+            Assert.Equal(new object[] { 47848, 0 }, new[] { rows.Rows[0][0], rows.Rows[1][0] });
+        }
+
         [Theory]
         [InlineData("15", "S", 5, 0.23)]
         [InlineData("15", "S", 6, 0.09)]
