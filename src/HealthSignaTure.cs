@@ -325,9 +325,9 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
             byte abOut = 0;
         
             // P1 is fixed at 6, so the PIN is sent as exactly 6 ASCII bytes after trimming. A
-            // longer PIN is cut to 6; a shorter one leaves the native side reading past the array.
+            // longer PIN is cut to 6; a shorter one is padded with spaces to 6.
             // A null PinCode throws before the call.
-            int iResult = HCA_GNFuncCall(HCA_F_VerifyPIN, System.Text.Encoding.ASCII.GetBytes(PinCode.Trim().ToCharArray()), ref abOut, 6, 0, 0, 0, 0);
+            int iResult = HCA_GNFuncCall(HCA_F_VerifyPIN, System.Text.Encoding.ASCII.GetBytes(PinCode.Trim().PadRight(6).ToCharArray()), ref abOut, 6, 0, 0, 0, 0);
 
             if (iResult == 0)
             {
@@ -341,16 +341,16 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
 
         /// <summary>
         /// The PUK goes in through the output buffer and the new PIN through the input buffer, with
-        /// lengths 8 and 6. Both are trimmed and ASCII-encoded. A null argument throws, and an
-        /// empty PukCode throws IndexOutOfRangeException on abOut[0].
+        /// lengths 8 and 6. Both are trimmed, padded with spaces to those lengths and ASCII-encoded.
+        /// A null argument throws.
         /// </summary>
         public static string SetPIN(string NewPinCode,string PukCode)
         {
             
-            byte[] abOut = System.Text.Encoding.ASCII.GetBytes(PukCode.Trim().ToCharArray());
+            byte[] abOut = System.Text.Encoding.ASCII.GetBytes(PukCode.Trim().PadRight(8).ToCharArray());
 
             int iResult = HCA_GNFuncCall(HCA_F_SetPIN,
-                                         System.Text.Encoding.ASCII.GetBytes(NewPinCode.Trim().ToCharArray()),
+                                         System.Text.Encoding.ASCII.GetBytes(NewPinCode.Trim().PadRight(6).ToCharArray()),
                                          ref  abOut[0], 6, 8, 0, 0, 0);
 
             if (iResult == 0)
@@ -369,9 +369,9 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
         /// <returns></returns>
         public static string SignMessageString(string Text)
         {
-            // ASCII turns every non-ASCII character into '?', so the signed bytes can differ from
-            // the caller's text.
-            byte[] abOriginalData  = System.Text.Encoding.ASCII.GetBytes(Text);
+            // The text is signed in the ANSI code page (Big5 on the hospital's hosts), in which the
+            // card text is read, so Chinese characters are signed as written.
+            byte[] abOriginalData  = System.Text.Encoding.Default.GetBytes(Text);
             
             // The signature buffer is 128 bytes, and P2 passes that size.
             byte[] abOut = new byte[128];
@@ -381,9 +381,9 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
 
             if (iResult == 0)
             {
-                // The signature is binary, so decoding it as ASCII loses bytes above 0x7F. The
-                // string form cannot be turned back into the exact signature.
-                return System.Text.Encoding.ASCII.GetString(abOut);
+                // The signature is binary, so it is decoded as Latin-1: one character per byte, none
+                // lost, and VerifySignMessage turns the string back into the exact signature.
+                return System.Text.Encoding.GetEncoding(28591).GetString(abOut);
             }
             else
             {
@@ -397,7 +397,7 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
         /// <returns></returns>
         public static byte[] SignMessageByte(string Text)
         {
-            byte[] abOriginalData = System.Text.Encoding.ASCII.GetBytes(Text);
+            byte[] abOriginalData = System.Text.Encoding.Default.GetBytes(Text);
 
             byte[] abOut = new byte[128];
 
@@ -412,7 +412,7 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
             {
                 // On failure the error text is returned as bytes. Callers cannot tell it from a
                 // signature by type alone.
-                return System.Text.Encoding.ASCII.GetBytes(GetErrorMessage(iResult));  
+                return System.Text.Encoding.Default.GetBytes(GetErrorMessage(iResult));  
             }
         }
 
@@ -441,10 +441,10 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
             if (iResult == 0)
             {
 
-                byte[] abOriginalData = System.Text.Encoding.ASCII.GetBytes(originalText);
-                // SigText is ASCII-encoded, so it must carry the signature in an ASCII-safe form.
-                // An empty SigText throws on abSignature[0].
-                byte[] abSignature = System.Text.Encoding.ASCII.GetBytes(SigText);
+                byte[] abOriginalData = System.Text.Encoding.Default.GetBytes(originalText);
+                // SigText carries one character per signature byte (Latin-1), as SignMessageString
+                // returns it. An empty SigText throws on abSignature[0].
+                byte[] abSignature = System.Text.Encoding.GetEncoding(28591).GetBytes(SigText);
 
                 // Verify Sign Value
 

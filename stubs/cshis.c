@@ -166,12 +166,15 @@ API csUploadData(S file, S size, S no, B b, int *n)
 }
 
 /* HCA card: InBuf (P1 bytes) is recorded, OutBuf (P2 bytes) is served; the result code may carry
- * the answer itself (card version 1/2, card type 0/1), so it comes from <id>.rc as for every call. */
+ * the answer itself (card version 1/2, card type 0/1), so it comes from <id>.rc as for every call.
+ * SetPIN (10106) and VerifySignMessage (10203) hand the PUK / the signature in OutBuf: recorded too. */
 API HCA_GNFuncCall(int id, B in, B out, int p1, int p2, int p3, int p4, int p5)
 {
     char f[16];
     snprintf(f, sizeof f, "%d", id);
     if (in)
         keep(f, NULL, in, p1);
+    if (id == 10106 || id == 10203)
+        keep(f, NULL, out, p2);
     return serve(f, out, &p2, 0);
 }

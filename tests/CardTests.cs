@@ -29,7 +29,7 @@ namespace BRARARIO.Common.Tests
 
         private string Given(string file)
         {
-            return File.ReadAllText(Path.Combine(_card, file + ".in"));
+            return File.ReadAllText(Path.Combine(_card, file + ".in"), Encoding.Default);
         }
 
         [Fact]
@@ -112,6 +112,31 @@ namespace BRARARIO.Common.Tests
             File.WriteAllBytes(Path.Combine(_card, "10202"), signature);
             Assert.Equal(signature, HealthSignaTure.SignMessageByte("order 42"));
             Assert.Equal("order 42\n", Given("10202"));
+        }
+
+        [Fact]
+        public void AShortPinOrPukIsSentAtTheLengthTheCardReads()
+        {
+            HealthSignaTure.InputVerifyPIN("1234");
+            Assert.Equal("1234  \n", Given("10105"));
+
+            HealthSignaTure.SetPIN("4321", "87654");
+            Assert.Equal("4321  \n87654   \n", Given("10106"));
+        }
+
+        [Fact]
+        public void AChineseMessageIsSignedAsWrittenAndItsSignatureStringVerifies()
+        {
+            byte[] signature = Enumerable.Range(0, 128).Select(i => (byte)(i * 2)).ToArray();
+            File.WriteAllBytes(Path.Combine(_card, "10202"), signature);
+            Card("sig.cer", "CERT");
+
+            string signed = HealthSignaTure.SignMessageString("王大明 A123456789");
+            Assert.Equal("王大明 A123456789\n", Given("10202"));
+
+            Assert.Equal("成功", HealthSignaTure.VerifySignMessage("王大明 A123456789", signed, Path.Combine(_card, "sig.cer")));
+            Assert.Equal(Encoding.Default.GetBytes("王大明 A123456789\n").Concat(signature).Concat(new[] { (byte)'\n' }),
+                         File.ReadAllBytes(Path.Combine(_card, "10203.in")));
         }
 
         [Fact]
