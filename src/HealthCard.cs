@@ -885,8 +885,7 @@ namespace BRARARIO.Common
         }
 
         /// <summary>
-        /// On success this returns the phone text, otherwise the message. Only the first 13 of the
-        /// 14 buffer bytes are decoded.
+        /// On success this returns the phone text (all 14 bytes of the field), otherwise the message.
         /// </summary>
         public static string GetEmergentTel()
         {
@@ -898,7 +897,7 @@ namespace BRARARIO.Common
             if (iResult != 0)
                 return GetResultMessage(iResult);
             else
-                return Encoding.Default.GetString(bBuffer, 0, 13);
+                return Encoding.Default.GetString(bBuffer, 0, 14);
         }
 
         /// <summary>
