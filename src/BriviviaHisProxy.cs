@@ -19,13 +19,15 @@ namespace BRARARIO.Common
         /// <summary>
         /// Created on first access and reused for every later call, with the address named by the
         /// appSettings key HisPlatformAddress, or the fixed platform address when the key is absent.
+        /// A client left faulted or closed by a failed call is aborted and replaced by a new one.
         /// </summary>
         private static HisApplayClient HisApplay
         {
             get
             {
-                if (_HisApplay == null)
+                if (_HisApplay == null || _HisApplay.State == System.ServiceModel.CommunicationState.Faulted || _HisApplay.State == System.ServiceModel.CommunicationState.Closed)
                 {
+                    if (_HisApplay != null) _HisApplay.Abort();
                     System.ServiceModel.EndpointAddress endpointAddress = new System.ServiceModel.EndpointAddress(System.Configuration.ConfigurationManager.AppSettings["HisPlatformAddress"] ?? "http://203.0.113.10:7790/HisPlatform.svc?wsdl");
                     _HisApplay = new HisApplayClient(ConfigBinding.BasicHttpBinding, endpointAddress);
                 }

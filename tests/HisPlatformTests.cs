@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
+using System.Reflection;
 using BRARARIO.Common;
 using Xunit;
 
@@ -44,6 +45,20 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(2, sources.Rows.Count);
             Assert.Equal("H02", sources.Rows[1]["HAOYUANID"]);
             Assert.Equal("0", sources.Rows[1]["SHENGYUHS"]);
+        }
+
+        [Fact]
+        public void GetBriviViaReachesThePlatformAgainAfterTheSharedClientBroke()
+        {
+            Dictionary<string, string> inParams = new Dictionary<string, string> { { "KESHIDM", "0300" } };
+            BriviviaHisProxy.GetBriviVia(BriviviaHisProxy.TradeType.挂号号源信息, inParams, "I22", "Operator");
+            // A communication error or timeout leaves the shared client unusable; Mono's WCF does not
+            // fault it on such an error, so it is aborted here.
+            ((HisApplayClient)typeof(BriviviaHisProxy).GetField("_HisApplay", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Abort();
+
+            DataSet ds = BriviviaHisProxy.GetBriviVia(BriviviaHisProxy.TradeType.挂号号源信息, inParams, "I22", "Operator");
+
+            Assert.Equal("H02", ds.Tables["HAOYUANXX"].Rows[1]["HAOYUANID"]);
         }
 
         [Fact]
