@@ -11,26 +11,38 @@ namespace BRARARIO.Common
     /// <summary>
     /// Sends notification mail in two ways. The Send overloads speak SMTP directly over a raw
     /// socket on a background thread. SendMail and the related methods use
-    /// System.Net.Mail.SmtpClient. All fields are static, so each Send overload writes the same
-    /// fields that ProcessMail later reads on its own thread.
+    /// System.Net.Mail.SmtpClient. All fields are static and per thread: each Send overload sets
+    /// them on the caller's thread, and ProcessMailWith hands their values to its own worker
+    /// thread, so each worker keeps its own message and socket.
     /// </summary>
     public class Mail
     {
+        [ThreadStatic]
         private static Socket _skSMTP;
+        [ThreadStatic]
         private static string _sHost;
+        [ThreadStatic]
         private static string _sPort;
+        [ThreadStatic]
         private static string _sFrom;
+        [ThreadStatic]
         private static string _sTo;
+        [ThreadStatic]
         private static string strSubject;
+        [ThreadStatic]
         private static string strMsg;
+        [ThreadStatic]
         private static IPAddress _IPAddress;
+        [ThreadStatic]
         private static IPEndPoint _IPEndPoint;
+        [ThreadStatic]
         private static IPHostEntry _IPHostEntry;
+        [ThreadStatic]
         private static string _Message;
 
 
         /// <summary>
-        /// Only replaces the shared static socket. Send is static and ProcessMail creates its own
+        /// Only replaces the calling thread's socket. Send is static and ProcessMail creates its own
         /// socket, so creating an instance is not needed to send.
         /// </summary>
         public Mail()
@@ -51,7 +63,7 @@ namespace BRARARIO.Common
             _sFrom = "notify@mail.example";
             strSubject = Subject;
             strMsg = Message;
-            Thread t = new Thread(ProcessMail);
+            Thread t = new Thread(ProcessMailWith());
             t.Start();
         }
 
@@ -67,7 +79,7 @@ namespace BRARARIO.Common
             _sFrom = "notify@mail.example";
             strSubject = Subject;
             strMsg = Message;
-            Thread t = new Thread(ProcessMail);
+            Thread t = new Thread(ProcessMailWith());
             t.Start();
         }
 
@@ -83,7 +95,7 @@ namespace BRARARIO.Common
             _sTo = To;
             strSubject = Subject;
             strMsg = Message;
-            Thread t = new Thread(ProcessMail);
+            Thread t = new Thread(ProcessMailWith());
             t.Start();
         }
 
@@ -95,8 +107,18 @@ namespace BRARARIO.Common
             _sTo = To;
             strSubject = Subject;
             strMsg = Message;
-            Thread t = new Thread(ProcessMail);
+            Thread t = new Thread(ProcessMailWith());
             t.Start();
+        }
+
+        /// <summary>
+        /// Takes the values the caller's Send has just set and gives a start for a worker thread
+        /// that sets them again on that thread before it runs ProcessMail.
+        /// </summary>
+        private static ThreadStart ProcessMailWith()
+        {
+            string sHost = _sHost, sPort = _sPort, sFrom = _sFrom, sTo = _sTo, sSubject = strSubject, sMsg = strMsg;
+            return () => { _sHost = sHost; _sPort = sPort; _sFrom = sFrom; _sTo = sTo; strSubject = sSubject; strMsg = sMsg; ProcessMail(); };
         }
 
         /// <summary>
@@ -189,11 +211,11 @@ namespace BRARARIO.Common
             {
                 Console.WriteLine("C: Trying to connect to host " + _sHost + ", port: " + _sPort);
                 _IPHostEntry = System.Net.Dns.GetHostEntry(_sHost);
-                // The socket below is IPv4 only, so the first address returned by the lookup must
-                // be IPv4 for Connect to succeed.
+                // The socket below takes the family of the first address returned by the lookup,
+                // IPv4 or IPv6.
                 _IPAddress = _IPHostEntry.AddressList[0];
                 _IPEndPoint = new IPEndPoint(_IPAddress, int.Parse(_sPort));
-                _skSMTP = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                _skSMTP = new Socket(_IPAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 _skSMTP.Connect(_IPEndPoint);
                 // The server must greet with 220 before any command is sent.
                 if (!SMTPResponse("220")) return;
@@ -201,6 +223,8 @@ namespace BRARARIO.Common
             catch (Exception socketEx)
             {
                 Console.WriteLine("Socket: " + socketEx.ToString());
+                if (_skSMTP != null) _skSMTP.Close();
+                return;
             }
             //寄送郵件
             try

@@ -59,6 +59,22 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
+        public void TwoSendsCloseTogetherEachReachTheirOwnRecipient()
+        {
+            string subject = "I22 " + Guid.NewGuid();
+            Mail.Send("127.0.0.1", "25", "his@example.org", "a@example.org", subject + " first", "first body");
+            Mail.Send("127.0.0.1", "25", "his@example.org", "b@example.org", subject + " second", "second body");
+
+            string first = Received(subject + " first");
+            string second = Received(subject + " second");
+
+            Assert.Contains("X-RcptTo: a@example.org\n", first);
+            Assert.Contains("\n\nfirst body\n", first);
+            Assert.Contains("X-RcptTo: b@example.org\n", second);
+            Assert.Contains("\n\nsecond body\n", second);
+        }
+
+        [Fact]
         public void SendMailAndSendHtmlMailCarryBodyAndContentType()
         {
             string subject = Guid.NewGuid().ToString();
