@@ -147,6 +147,8 @@ namespace BRARARIO.Common
                 }
                 catch
                 {
+                    // Rows loaded before the failure are dropped, so the rerun does not add them twice.
+                    objDataTable.Clear();
                     _odaDataAdapter.Fill(objDataTable);                    
                     return objDataTable;
                 }
@@ -196,6 +198,7 @@ namespace BRARARIO.Common
                 }
                 catch
                 {
+                    objDataTable.Clear();
                     _odaDataAdapter.Fill(StartRecord, MaxRecords, objDataTable);                    
                     return objDataTable;
                 }
@@ -504,12 +507,12 @@ namespace BRARARIO.Common
             }
             /// <summary>
             /// Both the value and the default are cut to the start of their day; 2024-03-05 14:30
-            /// becomes 2024-03-05 00:00:00. Value is converted directly, so a value
-            /// Convert.ToDateTime cannot read throws before any default applies.
+            /// becomes 2024-03-05 00:00:00. A null or database-null value takes the default; any other
+            /// value is converted directly, so a value Convert.ToDateTime cannot read throws.
             /// </summary>
             public void SetDateMinTime(object Value, object Default)
             {
-                DateTime dtValue = Convert.ToDateTime(Value);
+                DateTime dtValue = Convert.ToDateTime(Value == null || Value is DBNull ? Default : Value);
                 DateTime dtDefault = Convert.ToDateTime(Default);
 
                 DateTime value = new DateTime(dtValue.Year, dtValue.Month, dtValue.Day, 0, 0, 0);
@@ -525,11 +528,12 @@ namespace BRARARIO.Common
             }
             /// <summary>
             /// Both are moved to the last second of their day; 2024-03-05 08:00 becomes 2024-03-05
-            /// 23:59:59, and the default becomes 2999-12-31 23:59:59.
+            /// 23:59:59, and the default becomes 2999-12-31 23:59:59. A null or database-null value takes
+            /// the default.
             /// </summary>
             public void SetDateMaxTime(object Value, object Default)
             {
-                DateTime dtValue = Convert.ToDateTime(Value);
+                DateTime dtValue = Convert.ToDateTime(Value == null || Value is DBNull ? Default : Value);
                 DateTime dtDefault = Convert.ToDateTime(Default);
 
                 DateTime value = new DateTime(dtValue.Year, dtValue.Month, dtValue.Day, 23, 59, 59 ) ;

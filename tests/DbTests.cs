@@ -91,6 +91,26 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
+        public void OdbcDayBoundsOfNullAreTheirDefaults()
+        {
+            TestDb.Run("IPD", "INSERT INTO ptinp (ChartNo, CkinDate, DuplicateNo, NextAcntSeq) VALUES (?, ?, ?, ?)", 722001, CkinDate, 1, 0);
+            TestDb.Run("IPD", "INSERT INTO ptinp (ChartNo, CkinDate, DuplicateNo, NextAcntSeq) VALUES (?, ?, ?, ?)", 722001, new DateTime(2999, 12, 31), 2, 0);
+            Odbc odbc = new Odbc("IPD");
+            foreach (object[] bounds in new[] { new object[] { null, DBNull.Value }, new object[] { DBNull.Value, null } })
+            {
+                odbc.CommandText = "SELECT DuplicateNo FROM ptinp WHERE ChartNo = ? AND CkinDate BETWEEN ? AND ?";
+                odbc.ParamByName("ChartNo").AsInteger = 722001;
+                odbc.ParamByName("From").SetDateMinTime(bounds[0]);
+                odbc.ParamByName("To").SetDateMaxTime(bounds[1]);
+
+                DataTable table = odbc.ExecuteQuery();
+
+                Assert.Equal(1, table.Rows.Count);
+                Assert.Equal(2, Convert.ToInt32(table.Rows[0]["DuplicateNo"]));
+            }
+        }
+
+        [Fact]
         public void SqlQueriesAndUpdatesWithParameters()
         {
             TestDb.Run("HealthCare", "INSERT INTO InPatient (VisitNo, DischargeTime, NhiAmt) VALUES (@p0, @p1, @p2)", 720001, new DateTime(2999, 12, 31), 0.0);
