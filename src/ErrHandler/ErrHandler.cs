@@ -26,8 +26,10 @@ namespace BRARARIO.Common.ErrHandler
 
                 // ClassName becomes the event source; if that source is not yet registered,
                 // creating it needs admin rights, and any failure is dropped by the catch.
-                EventLog logEvent = new EventLog(LogName, Environment.MachineName, ClassName);
-                logEvent.WriteEntry(errmsg.ToString(), ErrorType);
+                using (EventLog logEvent = new EventLog(LogName, Environment.MachineName, ClassName))
+                {
+                    logEvent.WriteEntry(errmsg.ToString(), ErrorType);
+                }
             }
             catch
             {
@@ -47,8 +49,10 @@ namespace BRARARIO.Common.ErrHandler
             // Same silent-failure rule as the exception overload: nothing is rethrown.
             try
             {
-                EventLog logEvent = new EventLog(LogName, Environment.MachineName, ClassName);
-                logEvent.WriteEntry(Message, ErrorType);
+                using (EventLog logEvent = new EventLog(LogName, Environment.MachineName, ClassName))
+                {
+                    logEvent.WriteEntry(Message, ErrorType);
+                }
             }
             catch
             {
