@@ -401,7 +401,8 @@ namespace BRARARIO.Common
 
         public static DateTime ToDateTime(object obj, DateTime defaultValue)
         {
-            if (obj != null) return ToDateTime(obj.ToString(), defaultValue);
+            // A boxed DateTime is returned as it is, so its fractional seconds and Kind are kept.
+            if (obj != null) return obj is DateTime ? (DateTime)obj : ToDateTime(obj.ToString(), defaultValue);
 
             return defaultValue;
         }
@@ -420,9 +421,8 @@ namespace BRARARIO.Common
             Type type = typeof(T);
 
             // IsDefined matches names case-sensitively and does not accept comma-separated flag
-            // combinations, so "red" or "A, B" give the default. A null string throws
-            // ArgumentNullException.
-            if (Enum.IsDefined(type, s))
+            // combinations, so "red" or "A, B" give the default. A null string gives the default.
+            if (s != null && Enum.IsDefined(type, s))
                 return (T)Enum.Parse(type, s, false);
             return defaultValue;
         }

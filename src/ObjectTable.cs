@@ -289,7 +289,7 @@ namespace BRARARIO.Common
             /// </summary>
             public DateTime AsDateTime
             {
-                get { return Convert.ToDateTime(_DataRow[FieldName].ToString()); }
+                get { return Convert.ToDateTime(_DataRow[FieldName]); }
                 set
                 {
                     if (_DataTable.Columns.IndexOf(FieldName) == -1)

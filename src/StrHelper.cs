@@ -247,8 +247,8 @@ namespace BRARARIO.Common
 
             int num = srcString.IndexOf(splitString);
 
-            // A missing splitString makes IndexOf return -1 and Substring throw.
-            return srcString.Substring(0, num);
+            // A missing splitString gives the whole string, as an empty one does.
+            return num < 0 ? srcString : srcString.Substring(0, num);
         }
         #endregion
     }

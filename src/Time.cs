@@ -166,12 +166,13 @@ namespace BRARARIO.Common
             iDate = Convert.ToDateTime(IDateTime);
 
             string CurrentYear = ToDateTimeString(System.DateTime.Today, "YYYY");
-            // A year other than the current one that is not in the future has 11 years added, an
-            // offset that is fixed in the code.
+            // A year other than the current one that is not in the future is a ROC year: a
+            // three-digit one such as 113 is read as the year itself and has 1911 added, a
+            // two-digit one such as 99 is read as 1999 and has 11 added.
             if (iDate.Year.ToString() != CurrentYear)
             {
                 if (iDate.Year <= System.DateTime.Today.Year)
-                    iDate = iDate.AddYears(11);
+                    iDate = iDate.AddYears(iDate.Year < 1000 ? 1911 : 11);
             }
 
             return iDate;

@@ -38,6 +38,13 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
+        public void TimeReadsThreeAndTwoDigitRocYears()
+        {
+            Assert.Equal(new DateTime(2024, 3, 5), Time.ToDateTime("113/03/05"));
+            Assert.Equal(new DateTime(2010, 3, 5), Time.ToDateTime("99/03/05"));
+        }
+
+        [Fact]
         public void StrHelperEncodesHashesStripsTagsAndSplitsByWidth()
         {
             Assert.Equal(@"YT4\", StrHelper.StrToBase64("a>?"));
@@ -92,6 +99,18 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(DayOfWeek.Monday, ConvertHelper.ToEnum("friday", DayOfWeek.Monday));
             Assert.Equal((DayOfWeek)9, ConvertHelper.ToEnum<DayOfWeek>(9));
             Assert.Equal("", ConvertHelper.ToString("", "d"));
+        }
+
+        [Fact]
+        public void ConvertHelperKeepsABoxedTimestampAndGivesTheDefaultForNoEnumName()
+        {
+            DateTime stamp = new DateTime(2024, 3, 5, 14, 30, 0, 123, DateTimeKind.Utc);
+            object read = stamp;
+
+            Assert.Equal(stamp, ConvertHelper.ToDateTime(read));
+            Assert.Equal(DateTimeKind.Utc, ConvertHelper.ToDateTime(read).Kind);
+            Assert.Equal(DayOfWeek.Sunday, ConvertHelper.ToEnum<DayOfWeek>((string)null));
+            Assert.Equal(DayOfWeek.Monday, ConvertHelper.ToEnum((string)null, DayOfWeek.Monday));
         }
     }
 }
