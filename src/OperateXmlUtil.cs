@@ -56,7 +56,7 @@ namespace BRARARIO.Common
                     #endregion
                     //  建立新的配置檔
                     CreateConfigFile(configPath);
-                    // GetRootNode loads the file into the shared document, so the node passed to
+                    // GetRootNode loads the file into a new document, so the node passed to
                     // InsertNode belongs to it and saving writes it back.
                     XmlNode rootNode = GetRootNode(configPath);
                     InsertNode(configPath, rootNode, "Emp" + empCode, string.Empty);
@@ -114,11 +114,12 @@ namespace BRARARIO.Common
         {
             try
             {
-                // Reloads the file into the shared document each time, so nodes from earlier calls
-                // belong to the stale contents.
-                xmlDoc.Load(filePath);
+                // Loads the file into a new document each time, so a later load does not detach
+                // the nodes handed out by earlier calls, and saving their document keeps changes.
+                XmlDocument doc = new XmlDocument();
+                doc.Load(filePath);
                 //  取根節點
-                XmlNode rootNode = xmlDoc.SelectSingleNode("Root");
+                XmlNode rootNode = doc.SelectSingleNode("Root");
                 return rootNode;
             }
             catch

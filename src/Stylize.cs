@@ -23,12 +23,15 @@ namespace BRARARIO.Common
         {
             get
             {
+                // Finishes a copy of the lines, so reading Text again gives the same text.
+                System.Collections.ArrayList Strings = (System.Collections.ArrayList)_Strings.Clone();
                 FinishStyle();
                 System.Text.StringBuilder _String = new System.Text.StringBuilder();
                 for (int i = 0; i < _Strings.Count; i++)
                 {
                     _String.Append(_Strings[i].ToString().TrimEnd(' ') + "\r\n");
                 }
+                _Strings = Strings;
                 return _String.ToString();
             }
         }
@@ -87,7 +90,7 @@ namespace BRARARIO.Common
         {
             Col(Pos, S);
             int Len = S.Length;
-            if (Len > PageWidth) Len = PageWidth;
+            if (Len > PageWidth - Pos + 1) Len = PageWidth - Pos + 1;
             for (int i = 0; i < Len; i++)
                 _Header[Pos + i - 1] = S[i];
         }
@@ -173,9 +176,11 @@ namespace BRARARIO.Common
                         S1 = SArr[i];
                         while (GetLength(S1.ToString()) > PageW)
                         {
-                            // Cuts at the most characters whose GetLength fits in PageW columns.
+                            // Cuts at the most characters whose GetLength fits in PageW columns,
+                            // and at least one, so a double-byte character in a one-column field
+                            // makes a line of its own.
                             j = Math.Min(PageW, S1.Length);
-                            while (GetLength(S1.Substring(0, j)) > PageW) j--;
+                            while (j > 1 && GetLength(S1.Substring(0, j)) > PageW) j--;
                             sArr.Add(S1.Substring(0, j));
                             S1 = S1.Substring(j, S1.Length - j);
                         }
@@ -187,7 +192,7 @@ namespace BRARARIO.Common
                     String S2 = sArr[i].ToString();
                     // Integer division occurs before the conversion to double, so the value is
                     // already whole.
-                    double c = (GetLength(S2) - 1) / PageW;
+                    double c = (S2.Length - 1) / PageW;
                     double w = Math.Round(c, 0);
                     for (j = 0; j <= w; j++)
                     {
@@ -205,8 +210,9 @@ namespace BRARARIO.Common
         public void SetPageHeader()
         {
             // Drops the first stored header, which may be empty because PrintHeader stores the
-            // previous header line.
-            _Headers.RemoveAt(0);
+            // previous header line; there is none when no header was printed.
+            if (_Headers.Count > 0)
+                _Headers.RemoveAt(0);
             if (GetLength(_Header.ToString().Trim()) > 0)
                 _Headers.Add(_Header.ToString());
             if (_Headers.Count > 0 && PageLength > 0)

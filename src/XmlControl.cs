@@ -8,6 +8,9 @@ namespace BRARARIO.Common
 {
     public class XmlControl
     {
+        // One document per thread, so requests restoring panels at the same time do not load
+        // into each other's document.
+        [ThreadStatic]
         private static XmlDocument _xmlDoc;
         private static XmlDocument xmlDoc
         {
@@ -31,7 +34,8 @@ namespace BRARARIO.Common
         /// <param name="Container">輸入介面容器-Panel(父)</param>
         public static string ControlToXml(Panel Container)
         {
-            // Keyed by "type_ID_text"; two controls producing the same key make Add throw.
+            // Keyed by "type_ID|text": a control ID holds no '|', so an underscore in the ID or
+            // text does not shift the parts; two controls producing the same key make Add throw.
             Dictionary<string, string> XmlElement = new Dictionary<string, string>();
 
             // Only direct children of the panel are read; controls nested inside other containers
@@ -69,26 +73,25 @@ namespace BRARARIO.Common
                         Text = Text.Remove(0, 1);
                     }
 
-                    // The display text is packed into the key after the ID, so an underscore in
-                    // the ID or text shifts the parts WriteXml splits out.
-                    XmlElement.Add("CheckBoxList" + "_" + MyCBL.ID + "_" + Text, Value);
+                    // The display text is packed into the key after the ID.
+                    XmlElement.Add("CheckBoxList" + "_" + MyCBL.ID + "|" + Text, Value);
                 }
                 else if (myc is TextBox)
                 {
                     TextBox MyTB = myc as TextBox;
-                    XmlElement.Add("TextBox" + "_" + MyTB.ID + "_" + MyTB.ToolTip, MyTB.Text);
+                    XmlElement.Add("TextBox" + "_" + MyTB.ID + "|" + MyTB.ToolTip, MyTB.Text);
                 }
                 else if (myc is RadioButtonList)
                 {
                     RadioButtonList MyRBL = myc as RadioButtonList;
-                    // SelectedItem is null when nothing is selected, so this line throws for an
-                    // unselected list; the same holds for DropDownList below.
-                    XmlElement.Add("RadioButtonList" + "_" + MyRBL.ID + "_" + MyRBL.SelectedItem.Text, MyRBL.SelectedValue);
+                    // SelectedItem is null when nothing is selected; the text and value are then
+                    // saved empty, and the same holds for DropDownList below.
+                    XmlElement.Add("RadioButtonList" + "_" + MyRBL.ID + "|" + MyRBL.SelectedItem?.Text, MyRBL.SelectedValue);
                 }
                 else if (myc is DropDownList)
                 {
                     DropDownList MyDDL = myc as DropDownList;
-                    XmlElement.Add("DropDownList" + "_" + MyDDL.ID + "_" + MyDDL.SelectedItem.Text, MyDDL.SelectedValue);
+                    XmlElement.Add("DropDownList" + "_" + MyDDL.ID + "|" + MyDDL.SelectedItem?.Text, MyDDL.SelectedValue);
                 }
 
                 #endregion
@@ -114,11 +117,10 @@ namespace BRARARIO.Common
             string type, id, name;
             foreach (KeyValuePair<string, string> kvp in XmlElement)
             {
-                // Only parts 0 to 2 of the split are used; text after a further underscore is
-                // dropped from Name.
+                // The type ends at the first underscore and the ID at the first '|'.
                 type = kvp.Key.Split('_')[0];
-                id = kvp.Key.Split('_')[1];
-                name = kvp.Key.Split('_')[2];
+                id = kvp.Key.Substring(type.Length + 1, kvp.Key.IndexOf('|') - type.Length - 1);
+                name = kvp.Key.Substring(kvp.Key.IndexOf('|') + 1);
 
                 xmlWrite.WriteStartElement(type);
                 xmlWrite.WriteAttributeString("ID", id);
@@ -172,7 +174,8 @@ namespace BRARARIO.Common
             foreach (KeyValuePair<string, string> kvp in XmlElement)
             {
                 type = kvp.Key.Split('_')[0];
-                id = kvp.Key.Split('_')[1];
+                // The ID is all after the type, underscores included.
+                id = kvp.Key.Substring(type.Length + 1);
 
                 for (int i = 0; i < Container.Controls.Count; i++)
                 {
@@ -187,9 +190,11 @@ namespace BRARARIO.Common
                         switch (type)
                         {
                             case "CheckBoxList":
-                                // A comma-joined value is applied item by item, adding to any
-                                // existing selection; a single value goes through SelectedValue,
-                                // which throws if no item has it.
+                                // The existing selection is cleared first. A comma-joined value
+                                // is applied item by item; a single value goes through
+                                // SelectedValue, which throws if no item has it; an empty value
+                                // (nothing ticked) leaves the list clear.
+                                (myc as CheckBoxList).ClearSelection();
                                 if (kvp.Value.Contains(","))
                                 {
                                     string[] ListV = kvp.Value.Split(',');
@@ -204,7 +209,7 @@ namespace BRARARIO.Common
                                         }
                                     }
                                 }
-                                else
+                                else if (kvp.Value.Length > 0)
                                 {
                                     (myc as CheckBoxList).SelectedValue = kvp.Value;
                                 }
@@ -213,7 +218,10 @@ namespace BRARARIO.Common
                                 (myc as TextBox).Text = kvp.Value;
                                 break;
                             case "RadioButtonList":
-                                (myc as RadioButtonList).SelectedValue = kvp.Value;
+                                // An empty value, saved when nothing was selected, clears the list.
+                                (myc as RadioButtonList).ClearSelection();
+                                if (kvp.Value.Length > 0)
+                                    (myc as RadioButtonList).SelectedValue = kvp.Value;
                                 break;
                             case "DropDownList":
                                 (myc as DropDownList).SelectedValue = kvp.Value;

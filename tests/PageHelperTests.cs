@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
@@ -85,6 +87,65 @@ namespace BRARARIO.Common.Tests
             Assert.Equal("F", sex.SelectedValue);
         }
 
+        [Fact]
+        public void XmlControlSavesAndRestoresListsWithNothingSelected()
+        {
+            Panel saved = NewPanel();
+            saved.Controls.Add(NewSexList());
+
+            string xml = XmlControl.ControlToXml(saved);
+            Panel restored = NewPanel();
+            ((CheckBoxList)restored.Controls[1]).Items[0].Selected = true;
+            RadioButtonList sex = NewSexList();
+            sex.SelectedValue = "M";
+            restored.Controls.Add(sex);
+            XmlControl.XmlToControl(restored, xml);
+
+            Assert.Contains("<RadioButtonList ID=\"Sex\" Value=\"\" Name=\"\" />", xml);
+            Assert.Equal(-1, ((CheckBoxList)restored.Controls[1]).SelectedIndex);
+            Assert.Equal(-1, sex.SelectedIndex);
+        }
+
+        [Fact]
+        public void XmlControlRestoresAControlWhoseIdHasAnUnderscore()
+        {
+            Panel saved = new Panel();
+            saved.Controls.Add(new TextBox { ID = "txt_Bed", ToolTip = "床號", Text = "A-101" });
+
+            string xml = XmlControl.ControlToXml(saved);
+            Panel restored = new Panel();
+            restored.Controls.Add(new TextBox { ID = "txt_Bed" });
+            XmlControl.XmlToControl(restored, xml);
+
+            Assert.Contains("<TextBox ID=\"txt_Bed\" Value=\"A-101\" Name=\"床號\" />", xml);
+            Assert.Equal("A-101", ((TextBox)restored.Controls[0]).Text);
+        }
+
+        [Fact]
+        public void XmlControlRestoresThePanelsOfTwoRequestsAtOnce()
+        {
+            Task[] requests = new[] { "王小明", "陳大文" }.Select(name => Task.Factory.StartNew(() =>
+            {
+                string xml = "<Panel><TextBox ID=\"Name\" Value=\"" + name + "\" Name=\"姓名\" /></Panel>";
+                for (int i = 0; i < 500; i++)
+                {
+                    Panel restored = NewPanel();
+                    XmlControl.XmlToControl(restored, xml);
+                    Assert.Equal(name, ((TextBox)restored.Controls[0]).Text);
+                }
+            }, TaskCreationOptions.LongRunning)).ToArray();
+
+            Task.WaitAll(requests);
+        }
+
+        private static RadioButtonList NewSexList()
+        {
+            RadioButtonList sex = new RadioButtonList { ID = "Sex" };
+            sex.Items.Add("M");
+            sex.Items.Add("F");
+            return sex;
+        }
+
         private static Panel NewPanel()
         {
             Panel panel = new Panel();
@@ -136,6 +197,34 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
+        public void StylizePrintTxtPutsEachChineseCharacterOfAOneColumnFieldOnItsOwnLine()
+        {
+            Stylize page = new Stylize(10);
+            Thread print = new Thread(() => page.PrintTxt(9, "病人"));
+            print.Start();
+            bool ended = print.Join(10000);
+            if (!ended)
+                print.Abort();
+
+            Assert.True(ended);
+            Assert.Equal("        病\r\n        人\r\n\f\r\n", page.Text);
+        }
+
+        [Fact]
+        public void StylizeGivesTheSameTextOnEachReadAndTakesMissingOrLongHeaders()
+        {
+            Stylize page = new Stylize(10) { PageLength = 3 };
+            page.PrintCol(1, "A1");
+            page.PrintCol(1, "A2");
+            page.SetPageHeader();
+
+            Assert.Equal("A1\r\nA2\r\n\f\r\n", page.Text);
+            Assert.Equal("A1\r\nA2\r\n\f\r\n", page.Text);
+            page.PrintHeader(6, "病歷號碼姓名");
+            Assert.Equal("A1\r\nA2\r\n     病歷號碼姓\r\n\f\r\n", page.Text);
+        }
+
+        [Fact]
         public void OperateXmlUtilKeepsPerUserSettingsInItsFile()
         {
             InSettingsFolder(() =>
@@ -174,6 +263,24 @@ namespace BRARARIO.Common.Tests
                 Assert.True(OperateXmlUtil.InsertNode(path, OperateXmlUtil.GetSiteNode("Stock", "01", "B02"), "Printer", "LPT2"));
 
                 Assert.Equal("<EmpA01><Printer>LPT1</Printer></EmpA01><EmpB02><Printer>LPT2</Printer></EmpB02>", OperateXmlUtil.GetRootNode(path).InnerXml);
+            });
+        }
+
+        [Fact]
+        public void OperateXmlUtilSavesChangesToNodesFetchedBeforeAnotherSiteWasRead()
+        {
+            InSettingsFolder(() =>
+            {
+                string path = OperateXmlUtil.GetConfigPath("Stock", "01");
+                XmlNode site = OperateXmlUtil.GetSiteNode("Stock", "01", "A01");
+                XmlNode printer = OperateXmlUtil.GetChildNode(path, site, "Printer");
+                Assert.NotNull(OperateXmlUtil.GetSiteNode("Drug", "01", "A01"));
+
+                Assert.True(OperateXmlUtil.SetNodeValue(path, printer, "LPT1"));
+                Assert.True(OperateXmlUtil.InsertNodeAttribute(path, printer, "Copies", "2"));
+                Assert.True(OperateXmlUtil.InsertNode(path, site, "Zone", "1"));
+
+                Assert.Equal("<EmpA01><Printer Copies=\"2\">LPT1</Printer><Zone>1</Zone></EmpA01>", OperateXmlUtil.GetRootNode(path).InnerXml);
             });
         }
 
