@@ -60,8 +60,8 @@ namespace BRARARIO.Common
                             if (dstatudrow["ItemCode"].ToString().Trim() != "KABI" && dstatudrow["ItemCode"].ToString().Trim() != "KABIP" && dstatudrow["ItemCode"].ToString().Trim() != "CLIN17") //20061222
                             {
 
-                                // The bands are ≤250, ≤500, ≤1000, ≤2000 and ≤3000. Above 3000,
-                                // MpriceTab keeps the medication's own price.
+                                // The bands are ≤250, ≤500, ≤1000, ≤2000 and above 2000; the last
+                                // band, HD26015, also takes quantities above 3000.
                                 if (Convert.ToInt32(dstatudrow["TQty"].ToString()) <= 250)
                                 {
                                     MpriceTab = objAccount.GetMprice("HD26011");
@@ -78,7 +78,7 @@ namespace BRARARIO.Common
                                 {
                                     MpriceTab = objAccount.GetMprice("HD26014");
                                 }
-                                else if (Convert.ToInt32(dstatudrow["TQty"].ToString()) > 2000 && Convert.ToInt32(dstatudrow["TQty"].ToString()) <= 3000)
+                                else if (Convert.ToInt32(dstatudrow["TQty"].ToString()) > 2000)
                                 {
                                     MpriceTab = objAccount.GetMprice("HD26015");
                                 }
@@ -267,7 +267,7 @@ namespace BRARARIO.Common
                                 {
                                     MpriceTab = objAccount.GetMprice("HD26014");
                                 }
-                                else if (Convert.ToInt32(dstatudrow["TQty"].ToString()) > 2000 && Convert.ToInt32(dstatudrow["TQty"].ToString()) <= 3000)
+                                else if (Convert.ToInt32(dstatudrow["TQty"].ToString()) > 2000)
                                 {
                                     MpriceTab = objAccount.GetMprice("HD26015");
                                 }
