@@ -358,7 +358,7 @@ namespace BRARARIO.Common
            {
                ot.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();//Dstatud的RollBackAcntSeq
                //更新已發藥InpAcnt(更新Acnt.RollBackAcntSeq = 新的Rollback.AcntSeq，Acnt.AcntSeq = OldAcntSeq)
-               Int32 IAnUpdate = ac.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), iAcntSeq);               
+               Int32 IAnUpdate = ac.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), ot.FieldByName("Acntseq").AsInteger);               
            }              
 
            //是否計價 意外藥物依料號是否計次判斷
@@ -750,7 +750,7 @@ namespace BRARARIO.Common
             {
                 ot.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00")); //IPD.Ordex.TreatTime
             }
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
             {
                 ot.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")); //IPD.Ordex.TreatTime
             }

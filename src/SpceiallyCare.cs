@@ -488,9 +488,9 @@ namespace BRARARIO.Common
             if (Convert.ToInt32(InpAcnt["AccountNo"]) > 0)
             {
                 dtInpAcnt.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
-                // Marks the original entry (AccountNo) as rolled back by this new sequence. This
-                // passes the raw maximum, not the shifted Acntseq set above.
-                int UpdInpAcnt = acc.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), iAcntseq);
+                // Marks the original entry (AccountNo) as rolled back by this new sequence, the
+                // Acntseq set above.
+                int UpdInpAcnt = acc.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), dtInpAcnt.FieldByName("Acntseq").AsInteger);
                 
             }
             else
@@ -839,9 +839,8 @@ namespace BRARARIO.Common
                 dtInpAcnt.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
 
-            // This converts PreAccountDate directly, without the DbConvert default that the other
-            // checks use. The condition after || is only reached when that comparison is false.
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
+            // A null PreAccountDate reads as the 2999/12/31 placeholder, as in the other checks.
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
             {
                 dtInpAcnt.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
@@ -1035,8 +1034,8 @@ namespace BRARARIO.Common
         /// Returns the day's total TQty already billed under this price code or its paired code,
         /// counting only entries that are not rolled back. The pairing lets the base code and the
         /// bulk code block each other on the same day. Codes outside the listed pairs match any
-        /// price code on that day. When no rows match, the SUM is null, the conversion throws, and
-        /// 0 is returned; any other failure also returns 0.
+        /// price code on that day. When no rows match, the SUM is null and 0 is returned; a failed
+        /// query is thrown to the caller, so the day is not taken as unbilled.
         /// </summary>
         public double GetPriceUseTqty(DataRow PtInp, object UseDate1, object PriceCode)
         {
@@ -1102,11 +1101,11 @@ namespace BRARARIO.Common
 
                 DataTable dtTemp = _OdbcIPD.ExecuteQuery();
 
-                return Convert.ToDouble(dtTemp.Rows[0]["TotQty"].ToString());
+                return DbConvert.ToDouble(dtTemp.Rows[0]["TotQty"], 0);
             }
             catch
             {
-                return 0;
+                throw;
             }
 
         }
@@ -1114,8 +1113,8 @@ namespace BRARARIO.Common
         /// <summary>
         /// For 57003/57004, this sums the day's entries under the other listed codes instead. A
         /// non-zero result means another of those codes was already billed that day, and the caller
-        /// skips posting. Other codes check only themselves. Failures, including an empty sum,
-        /// return 0.
+        /// skips posting. Other codes check only themselves. An empty sum returns 0; a failed query
+        /// is thrown to the caller.
         /// </summary>
         public double GetPriceNoUseTqty(DataRow PtInp, object UseDate1, object PriceCode)
         {
@@ -1157,11 +1156,11 @@ namespace BRARARIO.Common
 
                 DataTable dtTemp = _OdbcIPD.ExecuteQuery();
 
-                return Convert.ToDouble(dtTemp.Rows[0]["TotQty"].ToString());
+                return DbConvert.ToDouble(dtTemp.Rows[0]["TotQty"], 0);
             }
             catch
             {
-                return 0;
+                throw;
             }
 
         }
@@ -1276,7 +1275,7 @@ namespace BRARARIO.Common
 
             int UpdPtInp = acc.UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], iAcntseq + 1);
 
-            int UpdInpAcnt = acc.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], Convert.ToInt32(InpAcnt["AcntSeq"]), iAcntseq);
+            int UpdInpAcnt = acc.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], Convert.ToInt32(InpAcnt["AcntSeq"]), dtInpAcnt.FieldByName("AcntSeq").AsInteger);
 
 
             dtInpAcnt.FieldByName("StartUseDate").AsDateTime = Convert.ToDateTime(InpAcnt["StartUseDate"]);
@@ -1379,9 +1378,9 @@ namespace BRARARIO.Common
         /// <summary>
         /// Reverses one posted entry (AccountNo) for a visit. Per code and day it posts a negative
         /// entry and restamps the source items with the negated new sequence, which returns them to
-        /// unposted. The stay's insurance total is then refreshed. Any exception, including having
-        /// no items for AccountNo (Rows[0]), returns false. Database changes made before the
-        /// failure are kept.
+        /// unposted. The stay's insurance total is then refreshed when a reversal was posted. Any
+        /// exception, including having no items for AccountNo (Rows[0]), returns false. Database
+        /// changes made before the failure are kept.
         /// </summary>
         public bool TransferCencelSpceiallyCare(string OdbcIPDDB, string sZone, string ChartNo, string VisitNo, int AccountNo)
         {
@@ -1399,7 +1398,7 @@ namespace BRARARIO.Common
                 DataTable dtTemp2 = null;
 
 
-                double HlTotAmt = 0;
+                double? HlTotAmt = null;
                 double TotQty = 0;
                 string sPriceCode = "";
 
@@ -1450,20 +1449,23 @@ namespace BRARARIO.Common
 
                         HlTotAmt = acc.GetHlTotAmt(dtTemp2.Rows[0]);
 
-                        // The row tables are cleared after one posting. With several code/day
-                        // groups, the next group then dereferences a null table, which throws, and
-                        // the method returns false.
-                        dtTemp2 = null;
+                        // After one posting the stay's row is read again and the price tables are
+                        // cleared; the next code/day group looks up its own prices.
+                        dtTemp2 = acc.GetPtinp(dtTemp.Rows[0]);
                         dtMedMprice = null;
                         dtMedDprice = null;
 
                     }
                 }
 
-                int UpdInpPatient = acc.UpdateInPatientNhiAmt(VisitNo, HlTotAmt);
-                DrgEncodeController note = new DrgEncodeController(VisitNo);
-                // Convert.ToInt32 rounds half to even, so 10.5 becomes 10 and 11.5 becomes 12.
-                note.UpdatePayPoint(Convert.ToInt32(HlTotAmt));
+                // With no reversal posted, HlTotAmt stays null and the totals are left as they were.
+                if (HlTotAmt != null)
+                {
+                    int UpdInpPatient = acc.UpdateInPatientNhiAmt(VisitNo, HlTotAmt.Value);
+                    DrgEncodeController note = new DrgEncodeController(VisitNo);
+                    // Convert.ToInt32 rounds half to even, so 10.5 becomes 10 and 11.5 becomes 12.
+                    note.UpdatePayPoint(Convert.ToInt32(HlTotAmt.Value));
+                }
 
 
                 return true;

@@ -202,9 +202,9 @@ namespace BRARARIO.Common
             if (Convert.ToInt32(InpAcnt["AccountNo"]) > 0)
             {
                 // RollBackAcntSeq points at the entry being reversed, and that earlier entry is
-                // tagged with this entry's sequence in turn.
+                // tagged with this entry's sequence (the Acntseq set above) in turn.
                 ObjMedItem.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
-                Int32 isave1 = AcntController.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), iAcntseq);
+                Int32 isave1 = AcntController.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), ObjMedItem.FieldByName("Acntseq").AsInteger);
             }
             else
             {
@@ -422,7 +422,7 @@ namespace BRARARIO.Common
                 ObjMedItem.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
 
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
             {
                 ObjMedItem.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
@@ -708,15 +708,15 @@ namespace BRARARIO.Common
                     DataTable dtPtinp = null;
                     DataTable dtMedPrice = null;
                     DataTable dtDrgPrice = null;
-                    Double dNhiTotAmt = 0;
+                    Double? dNhiTotAmt = null;
 
                     DataTable dtTreatRecord = GetCencelTreatRecord(sZone, VisitNo, TreatNo, AccountNo);
                     foreach (DataRow drTreatRecord in dtTreatRecord.Rows)
                     {
                         dtPtinp = AcntController.GetPtinp(drTreatRecord);
                         dtMedPrice = AcntController.GetMprice(drTreatRecord);
-                        // Missing patient or price rows throw at Rows[0]. Any exception here ends
-                        // the run with false, and the insured total is not updated.
+                        // Missing patient or price rows throw at Rows[0]. Any exception here is
+                        // logged and ends the run with false, and the insured total is not updated.
                         dtDrgPrice = GetDprice(drTreatRecord, dtMedPrice.Rows[0], dtPtinp.Rows[0]);
 
                         // The reversal is written only when GetIsRollBackAcntseq returns 1;
@@ -734,7 +734,7 @@ namespace BRARARIO.Common
                             }
 
                             // dNhiTotAmt keeps the last total read. If no row was reversed it
-                            // stays 0, and 0 is written below.
+                            // stays null, and the totals are left as they were.
                             dNhiTotAmt = AcntController.GetHlTotAmt(dtPtinp.Rows[0]);
 
                             dtPtinp = null;
@@ -744,16 +744,19 @@ namespace BRARARIO.Common
 
                     }
 
-                    Int32 i2 = AcntController.UpdateInPatientNhiAmt(VisitNo, dNhiTotAmt);
-                    DrgEncodeController DrgCode = new DrgEncodeController(VisitNo);
-                    // Convert.ToInt32 rounds halves to even: 1234.5 becomes 1234 and 1235.5
-                    // becomes 1236.
-                    DrgCode.UpdatePayPoint(Convert.ToInt32(dNhiTotAmt));
+                    if (dNhiTotAmt != null)
+                    {
+                        Int32 i2 = AcntController.UpdateInPatientNhiAmt(VisitNo, dNhiTotAmt.Value);
+                        DrgEncodeController DrgCode = new DrgEncodeController(VisitNo);
+                        // Convert.ToInt32 rounds halves to even: 1234.5 becomes 1234 and 1235.5
+                        // becomes 1236.
+                        DrgCode.UpdatePayPoint(Convert.ToInt32(dNhiTotAmt.Value));
+                    }
                     return true;
                 }
                 catch
                 {
-                    return false;
+                    throw;
                 }
             }
             catch (Exception ex)
