@@ -125,6 +125,47 @@ namespace BRARARIO.Common.Tests
         }
 
         [Fact]
+        public void SuppliesBillTpnAboveThreeThousandAtTheTopPrepBand()
+        {
+            Code("CARE-N1", "C25N1", 1, "bag", 0, "");
+            Price("C25N1", 1);
+            Price("HD26015", 10); // the prep-fee prices AccountTests also sets
+            Price("05220", 10);
+            // The zone run and the visit run each bill a 3500 TPN item.
+            Visit(740801, "CZ8");
+            Item(740801, 740801, 1370, "CARE-N1", 3500, 3500, Day1);
+            new MedAddCountController().TransferMedAddCount(Ipd, "CZ8");
+            Visit(740802, "CZ9");
+            Item(740802, 740802, 1370, "CARE-N1", 3500, 3500, Day1);
+            Assert.True(new MedAddCountController().TransferMedAddCount(Ipd, "CZ9", "740802", "740802"));
+
+            foreach (int chart in new[] { 740801, 740802 })
+            {
+                Assert.Equal(new[] { "C25N1", "HD26015", "05220" }, Acnt(chart).Select(r => r.Split(' ')[1]));
+            }
+        }
+
+        [Fact]
+        public void SuppliesAndSpecialCareBillItemsWithoutPreAccountDate()
+        {
+            Visit(740811, "CZ10");
+            Code("CARE-V2", "C25V2", 1, "pc", 0, "");
+            Price("C25V2", 30);
+            Item(740811, 740811, 1100, "CARE-V2", 1, 1, Day1);
+            Visit(740812, "CZ11");
+            Code("CARE-C4", "", 1, "", 0, "57003C");
+            Price("57003", 100);
+            Item(740812, 740812, 6000, "CARE-C4", 1, 2, Day1);
+            Hc("UPDATE MedItem SET PreAccountDate = NULL WHERE ItemNo IN (740811, 740812)");
+
+            Assert.True(new MedAddCountController().TransferMedAddCount(Ipd, "CZ10", "740811", "740811"));
+            Assert.True(new SpceiallyCareController().TransferSpceiallyCare(Ipd, "CZ11", "740812", "740812"));
+
+            Assert.Equal(new[] { "501 C25V2 1 30" }, Acnt(740811));
+            Assert.Equal(new[] { "501 57003 2 200" }, Acnt(740812));
+        }
+
+        [Fact]
         public void SpecialCarePostsDaysBeforeTodayThenTodayAndRebillsLateDayAtDischarge()
         {
             Visit(740301, "CZ3");
@@ -227,6 +268,50 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(new[] { "501 CT2 2 240 502", "502 CT2 -2 -240 501" }, Acnt(740701));
             Assert.Equal(-502, HcInt("SELECT AccountNo FROM TreatRecord WHERE TreatNo = @p0", 740701));
             Assert.Equal(0, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740701));
+        }
+
+        [Fact]
+        public void ReversalOfAnEntryNumberedBelow502LinksItToTheShiftedSequence()
+        {
+            // Special care and a treatment, each billed as entry 1 by another program.
+            Visit(740821, "CZ12");
+            Code("CARE-C5", "", 1, "", 0, "57003C");
+            Price("57003", 100);
+            Item(740821, 740821, 6000, "CARE-C5", 1, 3, Day1);
+            Hc("UPDATE MedItem SET AccountNo = 1 WHERE ItemNo = @p0", 740821);
+            Ip("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 1, '57003', ?, 'N', 300, 300, 3)", 740821, Admit, Day1.Date);
+            Visit(740822, "CZ13");
+            Code("CARE-T3", "C25T3", 1, "", 0, "");
+            Price("C25T3", 120);
+            Treat(740822, 740822, "CARE-T3", 2, Day1);
+            Hc("UPDATE TreatRecord SET AccountNo = 1 WHERE TreatNo = @p0", 740822);
+            Ip("INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, UseDate, IsSelf, OrigAmt, RealAmt, TQty) VALUES (?, ?, 1, 1, 'C25T3', ?, 'N', 240, 240, 2)", 740822, Admit, Day1.Date);
+
+            Assert.True(new SpceiallyCare(Ipd).TransferCencelSpceiallyCare(Ipd, "CZ12", "740821", "740821", 1));
+            Assert.True(new AccountController().TransferCencelTreatRecord(Ipd, "CZ13", "740822", "740822", 740822, 1));
+
+            Assert.Equal(new[] { "1 57003 3 300 503", "503 57003 -3 -300 1" }, Acnt(740821));
+            Assert.Equal(-503, HcInt("SELECT AccountNo FROM MedItem WHERE ItemNo = @p0", 740821));
+            Assert.Equal(new[] { "1 C25T3 2 240 503", "503 C25T3 -2 -240 1" }, Acnt(740822));
+            Assert.Equal(-503, HcInt("SELECT AccountNo FROM TreatRecord WHERE TreatNo = @p0", 740822));
+        }
+
+        [Fact]
+        public void TreatmentReversalThatFindsNothingLeavesTheInsuredTotal()
+        {
+            Visit(740831, "CZ14");
+            Code("CARE-T4", "C25T4", 1, "", 0, "");
+            Price("C25T4", 120);
+            Treat(740831, 740831, "CARE-T4", 2, Day1);
+            Treat(740832, 740831, "CARE-T4", 1, Day1.AddHours(1));
+            new TreatRecordController().TransferTreatRecord(Ipd, "CZ14", "740831", "740831");
+            int entry = HcInt("SELECT AccountNo FROM TreatRecord WHERE TreatNo = @p0", 740831);
+
+            Assert.True(new AccountController().TransferCencelTreatRecord(Ipd, "CZ14", "740831", "740831", 740831, entry));
+            Assert.Equal(120, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740831));
+            // The same reversal again finds the order already reversed.
+            new AccountController().TransferCencelTreatRecord(Ipd, "CZ14", "740831", "740831", 740831, entry);
+            Assert.Equal(120, HcInt("SELECT NhiAmt FROM InPatient WHERE VisitNo = @p0", 740831));
         }
     }
 }
