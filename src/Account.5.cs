@@ -82,7 +82,7 @@ namespace BRARARIO.Common
             {
                 // If the count for the same code on the treatment date is already 1 or more, this
                 // item is billed as a repeat. It gets the paired next code and 80% of the price.
-                if (GetXrayCount(PtInp, Mprice["PriceCode"].ToString().Substring(0, 5).Trim(), Convert.ToDateTime(InpAcnt["TreatTime"]).ToShortDateString()) >= 1)
+                if (GetXrayCount(PtInp, Mprice["PriceCode"].ToString().Substring(0, 5).Trim(), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).ToShortDateString()) >= 1)
                 {
                     switch (Mprice["PriceCode"].ToString().Substring(0, 5).Trim())
                     {
@@ -163,7 +163,7 @@ namespace BRARARIO.Common
             if (Convert.ToInt32(InpAcnt["AccountNo"]) > 0)
             {                
                 objMedTable.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
-                results = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"],Convert.ToInt32(InpAcnt["AccountNo"]),maxSeq);
+                results = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"],Convert.ToInt32(InpAcnt["AccountNo"]),objMedTable.FieldByName("Acntseq").AsInteger);
             }
             else 
             {                
@@ -368,10 +368,10 @@ namespace BRARARIO.Common
             {
                 // Age is passed to GetAddRate both as whole days and as months between birthday
                 // and treatment time.
-                TimeSpan ts= Convert.ToDateTime(InpAcnt["TreatTime"]).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
+                TimeSpan ts= DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
                 int adddate = ts.Days;
                         
-                int addMonth = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), Convert.ToDateTime(InpAcnt["TreatTime"]));
+                int addMonth = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
 
                 addrate = GetAddRate(Mprice, Dprice, InpAcnt, adddate, addMonth);
 
@@ -735,9 +735,9 @@ namespace BRARARIO.Common
             { 
                 objMedTable.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
-            // Convert.ToDateTime of a DBNull PreAccountDate gives DateTime.MinValue, so the first
-            // test is then always true. The second test also covers the unset case.
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
+            // A null PreAccountDate reads as the unset 2999/12/31, so the first test is then false
+            // and the second test covers it, as it does the unset case.
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
             {
                 objMedTable.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }

@@ -81,9 +81,9 @@ namespace BRARARIO.Common {
             // Qty and TQty are negated below, and ModifiedTime becomes the current time.
             if (Convert.ToInt32(InpAcnt["AccountNo"]) > 0) {
                 ItemD.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
-                // The earlier entry named by AccountNo is linked to MaxAcntSeq, the value before
-                // the +501 shift, so the link matches Acntseq only when MaxAcntSeq is above 501.
-                Int32 UpdateRollBackAcntSeq = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), MaxAcntSeq);
+                // The earlier entry named by AccountNo is linked to this row's Acntseq, the value
+                // after the +501 shift.
+                Int32 UpdateRollBackAcntSeq = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), ItemD.FieldByName("Acntseq").AsInteger);
             }
             else {
                 ItemD.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(DBNull.Value).Trim();
@@ -180,10 +180,10 @@ namespace BRARARIO.Common {
             // are rated as an adult of about 20 years.
             if (PtInp["Birthday"].ToString().Trim() != "") {
                 TimeSpan TS;
-                TS = Convert.ToDateTime(InpAcnt["TreatTime"]).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
+                TS = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
                 int DayDff = TS.Days;
                 int MonthDiff;
-                MonthDiff = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), Convert.ToDateTime(InpAcnt["TreatTime"]));
+                MonthDiff = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
                 AddRatio = GetAddRate(Mprice, Dprice, InpAcnt, DayDff, MonthDiff);
             }
             else {
@@ -355,9 +355,9 @@ namespace BRARARIO.Common {
                 ItemD.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
 
-            // Convert.ToDateTime on a DBNull PreAccountDate gives DateTime.MinValue. UpdateTime is
-            // then always >= it, so a null PreAccountDate leads to UpdateTime either way.
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31")) {
+            // A null PreAccountDate reads as the unset 2999/12/31, so it leads to UpdateTime
+            // through the second test.
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31")) {
                 ItemD.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
 

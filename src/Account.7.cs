@@ -75,13 +75,12 @@ namespace BRARARIO.Common
             }
             objTable.FieldByName("IsCopy").AsString = Convert.ToString(DBNull.Value).Trim();
             // For a reversal, the new line points back to the reversed sequence. The earlier line
-            // is also updated to point at intMaxAcntSeq, which is the unshifted maximum rather
-            // than the Acntseq stored here.
+            // is also updated to point at the Acntseq stored here.
             if (Convert.ToInt32(InpAcnt["AccountNo"]) > 0)
             {
                 objTable.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
                 int intUpdateInpAcnt = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"],
-                                                                    Convert.ToInt32(InpAcnt["AccountNo"]), intMaxAcntSeq);
+                                                                    Convert.ToInt32(InpAcnt["AccountNo"]), objTable.FieldByName("Acntseq").AsInteger);
             }
             else
             {
@@ -186,9 +185,9 @@ namespace BRARARIO.Common
             // birthday, the fixed counts 7320 and 240 are passed instead.
             if (PtInp["Birthday"].ToString().Trim() != "")
             {
-                TimeSpan tsTotalYear = Convert.ToDateTime(InpAcnt["TreatTime"]).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
+                TimeSpan tsTotalYear = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
                 int dayElderly = tsTotalYear.Days;
-                int MonthElderly = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), Convert.ToDateTime(InpAcnt["TreatTime"]));
+                int MonthElderly = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
                 intAddRate = GetAddRate(Mprice, Dprice, InpAcnt, dayElderly, MonthElderly);//調整係數
             }
             else
@@ -378,10 +377,9 @@ namespace BRARARIO.Common
             {
                 objTable.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
-            // Convert.ToDateTime on a DBNull value returns DateTime.MinValue, so a missing
-            // PreAccountDate compares as earliest here. The second condition also covers that
-            // case.
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
+            // A missing PreAccountDate reads as the unset 2999/12/31, so the second condition
+            // covers that case.
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
             {
                 objTable.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }

@@ -45,8 +45,8 @@ namespace BRARARIO.Common
             {
                 objInpAcnt.FieldByName("Acntseq").AsInteger = intAcntSeq + 501;
             }
-            // This writes intAcntSeq + 1 back to the admission record. It must run before the
-            // return-item link at line 85, which reuses intAcntSeq for the original fee record.
+            // This writes intAcntSeq + 1 back to the admission record. It runs before the
+            // return-item link below, which points the original fee record at this row's Acntseq.
             int intUpdatePtInp = UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], intAcntSeq + 1);
 
             objInpAcnt.FieldByName("StartUseDate").AsString = DbConvert.ToDateTime(InpAcnt["ExpandTime"], Convert.ToDateTime("1912/01/01")).ToShortDateString();
@@ -99,7 +99,7 @@ namespace BRARARIO.Common
             if (Convert.ToInt32(InpAcnt["AccountNo"]) > 0)
             {
                 objInpAcnt.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
-                int intUpdateInpAcntRollBackAcntSeq = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), intAcntSeq);
+                int intUpdateInpAcntRollBackAcntSeq = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), objInpAcnt.FieldByName("Acntseq").AsInteger);
             }
             else
             {
@@ -212,9 +212,9 @@ namespace BRARARIO.Common
             int intAddRate;
             if (PtInp["Birthday"].ToString().Trim() != "")
             {
-                TimeSpan objTimeSpan = Convert.ToDateTime(InpAcnt["TreatTime"]).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
+                TimeSpan objTimeSpan = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
                 int iDays = objTimeSpan.Days;
-                int iMonths = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), Convert.ToDateTime(InpAcnt["TreatTime"]));
+                int iMonths = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
                 intAddRate = GetAddRate(Mprice, Dprice, InpAcnt, iDays, iMonths);
             }
             else
@@ -461,7 +461,7 @@ namespace BRARARIO.Common
                 objInpAcnt.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }
 
-            if (Convert.ToDateTime(InpAcnt["UpdateTime"]) >= Convert.ToDateTime(InpAcnt["PreAccountDate"]) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
+            if (DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00")) >= DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) || DbConvert.ToDateTime(InpAcnt["PreAccountDate"], Convert.ToDateTime("2999/12/31")) == Convert.ToDateTime("2999/12/31"))
             {
                 objInpAcnt.FieldByName("ModifiedTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["UpdateTime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             }

@@ -406,6 +406,8 @@ namespace BRARARIO.Common
             this._OdbcIPD.ParamByName("ChartNo").AsString = Convert.ToString(InpAcnt["ChartNo"]);
             this._OdbcIPD.ParamByName("CkInDate").AsDateTime = Convert.ToDateTime(InpAcnt["CkInDate"].ToString());
             this._OdbcIPD.ParamByName("DuplicateNo").AsString = Convert.ToString(InpAcnt["DuplicateNo"]);
+            // The row passed in is the reversal of a charge, so its RollBackAcntSeq names the
+            // original AcntSeq that the charges added with it carry as GroupSeq.
             this._OdbcIPD.ParamByName("GroupSeq").AsString = Convert.ToString(InpAcnt["RollBackAcntSeq"]);
 
             return this._OdbcIPD.ExecuteQuery();
@@ -440,9 +442,9 @@ namespace BRARARIO.Common
             // The patient record gets the next number, which is the maximum plus one. This happens
             // before the row is built, so it takes effect even if a later conversion throws.
             int i = UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], maxAcntSeq + 1);
-            // The original entry is marked with the reversal's sequence number. It uses
-            // maxAcntSeq, not the adjusted AcntSeq set above.
-            int j = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], Convert.ToInt32(InpAcnt["AcntSeq"]), maxAcntSeq);
+            // The original entry is marked with the reversal's sequence number, the adjusted
+            // AcntSeq set above.
+            int j = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], Convert.ToInt32(InpAcnt["AcntSeq"]), objInpAcnt.FieldByName("Acntseq").AsInteger);
             objInpAcnt.FieldByName("StartUseDate").AsDateTime = Convert.ToDateTime(InpAcnt["StartUseDate"]);
             objInpAcnt.FieldByName("EndUseDate").AsDateTime = Convert.ToDateTime(InpAcnt["EndUseDate"]);
             objInpAcnt.FieldByName("PriceCode").AsString = InpAcnt["PriceCode"].ToString().Trim();
@@ -480,9 +482,8 @@ namespace BRARARIO.Common
             objInpAcnt.FieldByName("IsAllPay").AsString = InpAcnt["IsAllPay"].ToString().Trim();
             objInpAcnt.FieldByName("DoctorCode").AsString = InpAcnt["DoctorCode"].ToString().Trim();
             objInpAcnt.FieldByName("Performer").AsString = InpAcnt["Performer"].ToString().Trim();
-            // Performtime is converted without an empty check here, so a source row must carry a
-            // perform time.
-            objInpAcnt.FieldByName("Performtime").AsDateTime = Convert.ToDateTime(InpAcnt["Performtime"]);
+            // A source row without a perform time, as the insert allows, takes the 1912 default.
+            objInpAcnt.FieldByName("Performtime").AsDateTime = DbConvert.ToDateTime(InpAcnt["Performtime"], Convert.ToDateTime("1912/01/01 00:00:00"));
             objInpAcnt.FieldByName("ModifiedClerk").AsString = InpAcnt["ModifiedClerk"].ToString().Trim();
             // ModifiedTime and CreateTime are stamped with the current time, with a fixed 1912
             // date given as the fallback value.

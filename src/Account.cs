@@ -165,8 +165,10 @@ namespace BRARARIO.Common
             _Sql.Command.Add("       '' as Remark " );
             _Sql.Command.Add("  FROM MedOrder b,MedItem c,VisitRecord a,InPatient d,MedCodeSet e");
             // Order types of 2000 and above need a higher transaction code than regular orders
-            // before they are picked up.
+            // before they are picked up. Type 2590 is left to the third branch, so no item is
+            // returned twice.
             _Sql.Command.Add(" WHERE  b.MedType  >= 2000  ");
+            _Sql.Command.Add("   AND  b.MedType  <> 2590 ");
             _Sql.Command.Add("   AND  b.TranCode  >='5' ");
             _Sql.Command.Add("   AND  b.TranCode  <>'D' ");
             _Sql.Command.Add("   AND  b.ExpandTime >= '2009/8/5'");

@@ -64,8 +64,8 @@ namespace BRARARIO.Common
                             if (drInpAcnt["ItemCode"].ToString().Trim() != "KABI" && drInpAcnt["ItemCode"].ToString().Trim() != "KABIP" && drInpAcnt["ItemCode"].ToString().Trim() != "CLIN17")
                             {
                                 // The TQty bands are upper-inclusive. For example, 250 gives
-                                // HD26011, 251 gives HD26012, 1000 gives HD26013 and 3000 gives
-                                // HD26015. No band covers values above 3000.
+                                // HD26011, 251 gives HD26012, 1000 gives HD26013, and every
+                                // total above 2000 gives HD26015.
                                 if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) <= 250)
                                 {
                                     dtMprice = accMedItemd.GetMprice("HD26011");//不加價
@@ -82,7 +82,7 @@ namespace BRARARIO.Common
                                 {
                                     dtMprice = accMedItemd.GetMprice("HD26014");
                                 }
-                                else if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) > 2000 && Convert.ToInt32(drInpAcnt["TQty"].ToString()) <= 3000)
+                                else if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) > 2000)
                                 {
                                     dtMprice = accMedItemd.GetMprice("HD26015");
                                 }
@@ -378,7 +378,7 @@ namespace BRARARIO.Common
                                 {
                                     dtMprice = accMedItemd.GetMprice("HD26014");
                                 }
-                                else if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) > 2000 && Convert.ToInt32(drInpAcnt["TQty"].ToString()) <= 3000)
+                                else if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) > 2000)
                                 {
                                     dtMprice = accMedItemd.GetMprice("HD26015");
                                 }
@@ -897,7 +897,7 @@ namespace BRARARIO.Common
                                         {
                                             dtMprice = accMedItemd.GetMprice("HD26014");
                                         }
-                                        else if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) > 2000 && Convert.ToInt32(drInpAcnt["TQty"].ToString()) <= 3000)
+                                        else if (Convert.ToInt32(drInpAcnt["TQty"].ToString()) > 2000)
                                         {
                                             dtMprice = accMedItemd.GetMprice("HD26015");
                                         }

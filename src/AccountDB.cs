@@ -124,7 +124,8 @@ namespace BRARARIO.Common
             {
                 _OdbcIPD.Command.Clear();
                 // The result is 1 when the line with this AcntSeq exists and has not been rolled
-                // back, and 0 when it is absent, already rolled back, or the query fails.
+                // back, and 0 when it is absent or already rolled back. A failed query reaches the
+                // caller.
                 _OdbcIPD.Command.Add("SELECT Count(*) TotCount ");
                 _OdbcIPD.Command.Add("  FROM InpAcnt");
                 _OdbcIPD.Command.Add(" WHERE ChartNo = ?");
@@ -144,7 +145,7 @@ namespace BRARARIO.Common
             }
             catch
             {
-                return 0;
+                throw;
             }
         }
 
@@ -303,7 +304,7 @@ namespace BRARARIO.Common
             }
             catch
             {
-                return 0;
+                throw;
             }
         }
 
@@ -334,7 +335,7 @@ namespace BRARARIO.Common
             }
             catch
             {
-                return 0;
+                throw;
             }
         }
 

@@ -295,5 +295,100 @@ namespace BRARARIO.Common.Tests
             Assert.Equal(new[] { "535", "93020", "93020", "BLD16", "BLD16", "bld16-1", "bld16-1" }, codes.OrderBy(c => c, StringComparer.Ordinal));
             Assert.True(Convert.ToInt32(Hc("SELECT Min(AccountNo) FROM MedItem WHERE OrderNo IN (SELECT OrderNo FROM MedOrder WHERE VisitNo = @p0)", 16001)) > 0);
         }
+
+        [Theory]
+        [InlineData(17001, 1000, "5", "P17001")]
+        [InlineData(17002, 1370, "5", "HD26011")]
+        [InlineData(17003, 2112, "6", "93020")]
+        [InlineData(17004, 1000, "5", "P17005")]
+        public void ItemNotYetPreBilledIsBilledWithItsSurcharges(int visit, int medType, string tranCode, string code)
+        {
+            Admission(visit, "Z17");
+            Price("P" + visit, 50);
+            Item(visit, visit * 10 + 1, "P" + visit, medType: medType, tranCode: tranCode);
+            TestDb.Run("HealthCare", "UPDATE MedItem SET PreAccountDate = NULL WHERE ItemNo = @p0", visit * 10 + 1);
+            if (medType == 2112)
+                Price("p" + visit + "-1", 20);
+            if (code == "P17005")
+            {   // a special material (PriceType 3) spread into its own price code
+                TestDb.Run("IPD", "UPDATE mprice SET PriceType = '3' WHERE PriceCode = ?", "P" + visit);
+                TestDb.Run("IPD", "UPDATE Dprice SET inpspreadcode = PriceCode WHERE PriceCode = ?", "P" + visit);
+                TestDb.Run("IPD", "INSERT INTO dpricespread VALUES (?, ?, 1, 'N')", "P" + visit, code);
+                Price(code, 30);
+            }
+
+            Assert.True(_acc.TransferAccount("IPD", "Z17", visit.ToString(), visit.ToString()));
+
+            Assert.Contains(code, Codes(visit));
+        }
+
+        [Fact]
+        public void ZoneWideRunBillsA2590ItemOnce()
+        {
+            Admission(17011, "Z18");
+            Price("P17011", 50);
+            Item(17011, 170111, "P17011", medType: 2590);
+
+            _acc.TransferAccount("IPD", "Z18");
+
+            Assert.Equal(new[] { "P17011" }, Codes(17011));
+        }
+
+        [Theory]
+        [InlineData(17021, "Z19", 0)]
+        [InlineData(17022, "Z20", 1)]
+        [InlineData(17023, "Z21", 2)]
+        public void TpnAbove3000TakesTheTopBandInEveryRun(int visit, string zone, int run)
+        {
+            Admission(visit, zone);
+            Price("P" + visit, 1);
+            Item(visit, visit * 10 + 1, "P" + visit, medType: 1370, totQty: 3001);
+
+            if (run == 0)
+                _acc.TransferAccount("IPD", zone, visit.ToString(), visit.ToString());
+            else if (run == 1)
+                _acc.TransferAccount("IPD", zone);
+            else
+                _acc.TransferAccountAllZone("IPD", zone);
+
+            Assert.Equal(new[] { "P" + visit, "HD26015", "05220" }, Codes(visit));
+        }
+
+        [Fact]
+        public void ReversalOfALowSequenceLinksTheOriginalToTheShiftedReversalRow()
+        {
+            Admission(17031, "Z22");
+            Price("P17031", 50);
+            Item(17031, 170311, "P17031", accountNo: 5);
+            TestDb.Run("IPD", "INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, RealAmt, IsSelf, IsCharge, Performer) VALUES (?, ?, 1, 5, ?, 100, 'N', 'Y', 'DR1')",
+                17031, Admit, "P17031");
+
+            Assert.True(_acc.TransferCencelAccount("IPD", "Z22", "17031", "17031", "I170311", 5));
+
+            DataRow[] rows = Acnt(17031);
+            Assert.Equal(new[] { 5, 507 }, rows.Select(r => Convert.ToInt32(r["AcntSeq"])));
+            Assert.Equal("507", rows[0]["RollbackAcntSeq"].ToString());
+        }
+
+        [Fact]
+        public void ReversalAlsoReversesALinkedChargeWithoutPerformTime()
+        {
+            Admission(17041, "Z23");
+            Price("P17041", 50);
+            Item(17041, 170411, "P17041", accountNo: 502);
+            TestDb.Run("IPD", "INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, PriceCode, RealAmt, IsSelf, IsCharge, Performer) VALUES (?, ?, 1, 502, ?, 100, 'N', 'Y', 'DR1')",
+                17041, Admit, "P17041");
+            // a charge added with the drug (GroupSeq 502) and, as for order types 2000-2589, no perform time
+            TestDb.Run("IPD", "INSERT INTO InpAcnt (ChartNo, CkInDate, DuplicateNo, AcntSeq, StartUseDate, EndUseDate, PriceCode, UseDate, GroupSeq, IsCharge, OrigAmt, RealAmt, " +
+                "AddRate, DiscountRate, StartDateTime, EndDateTime, Qty, TQty, Performer) VALUES (?, ?, 1, 503, ?, ?, 'P17042', ?, '502', 'Y', 30, 30, 100, 100, ?, ?, 1, 1, 'DR1')",
+                17041, Admit, Treat, Treat, Treat, Treat, Treat);
+
+            Assert.True(_acc.TransferCencelAccount("IPD", "Z23", "17041", "17041", "I170411", 502));
+
+            DataRow[] rows = Acnt(17041);
+            Assert.Equal("505", rows[1]["RollbackAcntSeq"].ToString());
+            Assert.Equal(new[] { "P17042", "503", "-30" },
+                new[] { rows[3]["PriceCode"].ToString().Trim(), rows[3]["RollbackAcntSeq"].ToString(), Convert.ToDecimal(rows[3]["RealAmt"]).ToString("0") });
+        }
     }
 }
