@@ -1631,16 +1631,16 @@ namespace BRARARIO.Common
         public static string WriteHPCPIN()
         {
             // Returns only the message for the PIN input operation.
-            int iRusult = hpcInputHPCPIN();
+            int iResult = hpcInputHPCPIN();
 
-            return GetResultMessage(iRusult);
+            return GetResultMessage(iResult);
         }
 
         public static string UnlockHPC()
         {
-            int iRusult = hpcUnlockHPC();
+            int iResult = hpcUnlockHPC();
 
-            return GetResultMessage(iRusult);
+            return GetResultMessage(iResult);
         }
 
         /// <summary>
