@@ -724,20 +724,20 @@ namespace BRARARIO.Common
             byte[] bImportantTreatmentCode = new byte[360];
             byte[] bIrritationDrug = new byte[120];
 
-            Int32 iLen1 = 3660;
-            Int32 iLen2 = 1320;
-            Int32 iLen3 = 360;
-            Int32 iLen4 = 120;
+            Int32 iLenOutpatient = 3660;
+            Int32 iLenLongTerm = 1320;
+            Int32 iLenImportant = 360;
+            Int32 iLenIrritation = 120;
 
             DataSet ds = new DataSet();
 
             // One call fills all four buffers. Each iLen comes back as that section's own length,
             // and each table below is sized from its own iLen.
             int iResult = hisReadPrescription(
-                bOutpatientPrescription, ref iLen1,
-                bLongTermPrescription, ref iLen2,
-                bImportantTreatmentCode, ref iLen3,
-                bIrritationDrug, ref iLen4);
+                bOutpatientPrescription, ref iLenOutpatient,
+                bLongTermPrescription, ref iLenLongTerm,
+                bImportantTreatmentCode, ref iLenImportant,
+                bIrritationDrug, ref iLenIrritation);
 
             DataTable dt = new DataTable("PatientPrescription");
             dt.Columns.Add("就诊时间");
@@ -752,7 +752,7 @@ namespace BRARARIO.Common
 
             // Rows in 61-byte steps up to the returned length. For example, 122 bytes give 2
             // prescriptions.
-            for (int i = 0; i < iLen1; i = i + 61)
+            for (int i = 0; i < iLenOutpatient; i = i + 61)
             {
                 DataRow row = dt.NewRow();
                 row["就诊时间"] = Encoding.Default.GetString(bOutpatientPrescription, i, 13);
@@ -773,62 +773,62 @@ namespace BRARARIO.Common
             // Unlike the first table, the three remaining tables have no "回传讯息" column. Only
             // PatientPrescription carries the result message, and it carries it only when at least
             // one row exists.
-            DataTable dt2 = new DataTable("LongTermPrescription");
-            dt2.Columns.Add("开立日期");
-            dt2.Columns.Add("药品代码");
-            dt2.Columns.Add("用法");
-            dt2.Columns.Add("天数");
-            dt2.Columns.Add("总量");
+            DataTable dtLongTerm = new DataTable("LongTermPrescription");
+            dtLongTerm.Columns.Add("开立日期");
+            dtLongTerm.Columns.Add("药品代码");
+            dtLongTerm.Columns.Add("用法");
+            dtLongTerm.Columns.Add("天数");
+            dtLongTerm.Columns.Add("总量");
 
-            for (int i = 0; i < iLen2; i = i + 44)
+            for (int i = 0; i < iLenLongTerm; i = i + 44)
             {
-                DataRow row = dt2.NewRow();
+                DataRow row = dtLongTerm.NewRow();
                 row["开立日期"] = Encoding.Default.GetString(bLongTermPrescription, i, 7);
                 row["药品代码"] = Encoding.Default.GetString(bLongTermPrescription, i + 7, 10);
                 row["用法"] = Encoding.Default.GetString(bLongTermPrescription, i + 17, 18);
                 row["天数"] = Encoding.Default.GetString(bLongTermPrescription, i + 35, 2);
                 row["总量"] = Encoding.Default.GetString(bLongTermPrescription, i + 37, 7);
 
-                dt2.Rows.Add(row);
+                dtLongTerm.Rows.Add(row);
             }
 
-            ds.Tables.Add(dt2);
+            ds.Tables.Add(dtLongTerm);
 
-            DataTable dt3 = new DataTable("ImportantTreatmentCode");
-            dt3.Columns.Add("实施日期");
-            dt3.Columns.Add("医院代码");
-            dt3.Columns.Add("重要医令项目代码");
-            dt3.Columns.Add("实施部位代码");
-            dt3.Columns.Add("总量");
+            DataTable dtImportant = new DataTable("ImportantTreatmentCode");
+            dtImportant.Columns.Add("实施日期");
+            dtImportant.Columns.Add("医院代码");
+            dtImportant.Columns.Add("重要医令项目代码");
+            dtImportant.Columns.Add("实施部位代码");
+            dtImportant.Columns.Add("总量");
 
-            for (int i = 0; i < iLen3; i = i + 36)
+            for (int i = 0; i < iLenImportant; i = i + 36)
             {
-                DataRow row = dt3.NewRow();
+                DataRow row = dtImportant.NewRow();
                 row["实施日期"] = Encoding.Default.GetString(bImportantTreatmentCode, i, 7);
                 row["医院代码"] = Encoding.Default.GetString(bImportantTreatmentCode, i + 7, 10);
                 row["重要医令项目代码"] = Encoding.Default.GetString(bImportantTreatmentCode, i + 17, 6);
                 row["实施部位代码"] = Encoding.Default.GetString(bImportantTreatmentCode, i + 23, 6);
                 row["总量"] = Encoding.Default.GetString(bImportantTreatmentCode, i + 29, 7);
 
-                dt3.Rows.Add(row);
+                dtImportant.Rows.Add(row);
             }
 
-            ds.Tables.Add(dt3);
+            ds.Tables.Add(dtImportant);
 
-            DataTable dt4 = new DataTable("IrritationDrug");
-            dt4.Columns.Add("过敏药物成份名称");
+            DataTable dtIrritation = new DataTable("IrritationDrug");
+            dtIrritation.Columns.Add("过敏药物成份名称");
 
             // Each allergy entry is one fixed 40-byte name. Trailing padding is kept in the
             // string.
-            for (int i = 0; i < iLen4; i = i + 40)
+            for (int i = 0; i < iLenIrritation; i = i + 40)
             {
-                DataRow row = dt4.NewRow();
+                DataRow row = dtIrritation.NewRow();
                 row["过敏药物成份名称"] = Encoding.Default.GetString(bIrritationDrug, i, 40);
 
-                dt4.Rows.Add(row);
+                dtIrritation.Rows.Add(row);
             }
 
-            ds.Tables.Add(dt4);
+            ds.Tables.Add(dtIrritation);
 
             return ds;
         }
