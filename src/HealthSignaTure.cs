@@ -494,12 +494,12 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
                 // The certificate is DER. The low nibble of byte 1 is the count of length bytes
                 // that follow, and they are big-endian. Example: 30 82 03 1A gives Tag = 2 and
                 // length 0x031A = 794, so 794 + 2 + 2 = 798 bytes are written.
-                Tag = (byte)(abOut[1] & 0xf);
+                Tag = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
                 for (i = 0; i < Tag; i++)
                 {
-                    iCertBufLen = iCertBufLen << 8 | (byte)(abOut[2 + i]);
+                    iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
                 // Adds the tag byte, the length-prefix byte and the Tag length bytes, giving the
@@ -542,12 +542,12 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
               
                 int Tag ,  i ;
 
-                Tag = (byte)(abOut[1] & 0xf);
+                Tag = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
                 for (i = 0; i < Tag; i++)
                 {
-                    iCertBufLen = iCertBufLen << 8 | (byte)(abOut[2 + i]);
+                    iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
                 iCertBufLen += 2 + Tag;
@@ -582,12 +582,12 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
                 
                 int Tag , i ;
 
-                Tag = (byte)(abOut[1] & 0xf);
+                Tag = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
                 for (i = 0; i < Tag; i++)
                 {
-                    iCertBufLen = iCertBufLen << 8 | (byte)(abOut[2 + i]);
+                    iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
                 iCertBufLen += 2 + Tag;
@@ -620,12 +620,12 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
 
                int  Tag, i;
 
-                Tag = (byte)(abOut[1] & 0xf);
+                Tag = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
                 for (i = 0; i < Tag; i++)
                 {
-                    iCertBufLen = iCertBufLen << 8 | (byte)(abOut[2 + i]);
+                    iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
                 iCertBufLen += 2 + Tag;
