@@ -489,22 +489,22 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
 
                 //转为ANSI,X509(3)的Binary格式
 
-                int Tag , i;
+                int iLenByteCount , i;
 
                 // The certificate is DER. The low nibble of byte 1 is the count of length bytes
-                // that follow, and they are big-endian. Example: 30 82 03 1A gives Tag = 2 and
+                // that follow, and they are big-endian. Example: 30 82 03 1A gives iLenByteCount = 2 and
                 // length 0x031A = 794, so 794 + 2 + 2 = 798 bytes are written.
-                Tag = abOut[1] & 0xf;
+                iLenByteCount = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
-                for (i = 0; i < Tag; i++)
+                for (i = 0; i < iLenByteCount; i++)
                 {
                     iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
-                // Adds the tag byte, the length-prefix byte and the Tag length bytes, giving the
+                // Adds the tag byte, the length-prefix byte and the iLenByteCount length bytes, giving the
                 // full encoded size.
-                iCertBufLen += 2 + Tag;
+                iCertBufLen += 2 + iLenByteCount;
 
                 // Only the computed length is written, not the whole 4096-byte buffer. File.Create
                 // overwrites any existing CA.cer.
@@ -540,17 +540,17 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
                 //转为ANSI,X509(3)的Binary格式
 
               
-                int Tag ,  i ;
+                int iLenByteCount ,  i ;
 
-                Tag = abOut[1] & 0xf;
+                iLenByteCount = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
-                for (i = 0; i < Tag; i++)
+                for (i = 0; i < iLenByteCount; i++)
                 {
                     iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
-                iCertBufLen += 2 + Tag;
+                iCertBufLen += 2 + iLenByteCount;
                 WriteBinaryFile(szSigPath, abOut, iCertBufLen);
 
                 return "Sig成功";
@@ -580,17 +580,17 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
                 //转为ANSI,X509(3)的Binary格式
 
                 
-                int Tag , i ;
+                int iLenByteCount , i ;
 
-                Tag = abOut[1] & 0xf;
+                iLenByteCount = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
-                for (i = 0; i < Tag; i++)
+                for (i = 0; i < iLenByteCount; i++)
                 {
                     iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
-                iCertBufLen += 2 + Tag;
+                iCertBufLen += 2 + iLenByteCount;
                 WriteBinaryFile(szEncPath, abOut, iCertBufLen);
 
                 return "Enc成功";
@@ -618,17 +618,17 @@ ref byte OutBuf, int P1, int P2, int P3, int P4, int P5);
                //转为ANSI,X509(3)的Binary格式
 
 
-               int  Tag, i;
+               int  iLenByteCount, i;
 
-                Tag = abOut[1] & 0xf;
+                iLenByteCount = abOut[1] & 0xf;
                 iCertBufLen = 0;
 
-                for (i = 0; i < Tag; i++)
+                for (i = 0; i < iLenByteCount; i++)
                 {
                     iCertBufLen = iCertBufLen << 8 | abOut[2 + i];
                 }
 
-                iCertBufLen += 2 + Tag;
+                iCertBufLen += 2 + iLenByteCount;
 
                  WriteBinaryFile(szGRCAPath, abOut, iCertBufLen);
 
