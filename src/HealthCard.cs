@@ -877,11 +877,7 @@ namespace BRARARIO.Common
             if (iResult != 0)
                 return GetResultMessage(iResult);
             else
-            {
-                string sOrganDonate = Encoding.Default.GetString(bBuffer, 0, 1);
-
-                return  sOrganDonate;
-            }
+                return Encoding.Default.GetString(bBuffer, 0, 1);
         }
 
         /// <summary>
