@@ -30,10 +30,9 @@ namespace BRARARIO.Common
             IErrorHandler errorHandler = (IErrorHandler)Activator.CreateInstance(this._errorHandlerType);
             foreach (ChannelDispatcher dispatcher in serviceHostBase.ChannelDispatchers)
             {
-                ChannelDispatcher dispatcher2 = dispatcher;
-                if (dispatcher2 != null)
+                if (dispatcher != null)
                 {
-                    dispatcher2.ErrorHandlers.Add(errorHandler);
+                    dispatcher.ErrorHandlers.Add(errorHandler);
                 }
             }
         }
