@@ -97,7 +97,6 @@ namespace BRARARIO.Common
         /// <returns></returns>
         private static string CreateInParams(Dictionary<string, string> inParams, string tradeType, string operatorNo, string operatorName)
         {
-            string xml = string.Empty;
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.AppendChild(xmlDoc.CreateXmlDeclaration("1.0", "utf-8", null));
             // The root element is the trade code plus "_IN", for example "ZHUYUANFYXX_IN".
@@ -122,8 +121,7 @@ namespace BRARARIO.Common
                 xmlChild.InnerText = item.Value;
                 root.AppendChild(xmlChild);
             }
-            xml = xmlDoc.OuterXml;
-            return xml;
+            return xmlDoc.OuterXml;
         }
 
         /// <summary>
@@ -176,7 +174,7 @@ namespace BRARARIO.Common
                 string xmlOut = string.Empty;
                 // The service name is "HIS4." plus the trade code, for example "HIS4.ZHUYUANFYXX".
                 // Only the reply text in xmlOut is parsed.
-                int number = RunService(MsgHead + Trade, xmlIn, ref xmlOut);
+                RunService(MsgHead + Trade, xmlIn, ref xmlOut);
                 DataSet ds = XmlToDataSet(xmlOut);
                 return ds;
             }
