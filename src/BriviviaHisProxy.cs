@@ -91,16 +91,16 @@ namespace BRARARIO.Common
         /// 创建入参XML
         /// </summary>
         /// <param name="inParams"></param>
-        /// <param name="tradeType"></param>
+        /// <param name="tradeCode"></param>
         /// <param name="operatorNo"></param>
         /// <param name="operatorName"></param>
         /// <returns></returns>
-        private static string CreateInParams(Dictionary<string, string> inParams, string tradeType, string operatorNo, string operatorName)
+        private static string CreateInParams(Dictionary<string, string> inParams, string tradeCode, string operatorNo, string operatorName)
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.AppendChild(xmlDoc.CreateXmlDeclaration("1.0", "utf-8", null));
             // The root element is the trade code plus "_IN", for example "ZHUYUANFYXX_IN".
-            XmlElement root = xmlDoc.CreateElement(tradeType + "_IN");
+            XmlElement root = xmlDoc.CreateElement(tradeCode + "_IN");
             xmlDoc.AppendChild(root);
             XmlElement base_Info = xmlDoc.CreateElement("BASEINFO");
             root.AppendChild(base_Info);
@@ -169,12 +169,12 @@ namespace BRARARIO.Common
         {
             try
             {
-                string Trade = GetTradeTypeName(tradeType);
-                string xmlIn = CreateInParams(inParams, Trade, operatorNo, operatorName);
+                string tradeCode = GetTradeTypeName(tradeType);
+                string xmlIn = CreateInParams(inParams, tradeCode, operatorNo, operatorName);
                 string xmlOut = string.Empty;
                 // The service name is "HIS4." plus the trade code, for example "HIS4.ZHUYUANFYXX".
                 // Only the reply text in xmlOut is parsed.
-                RunService(MsgHead + Trade, xmlIn, ref xmlOut);
+                RunService(MsgHead + tradeCode, xmlIn, ref xmlOut);
                 DataSet ds = XmlToDataSet(xmlOut);
                 return ds;
             }
