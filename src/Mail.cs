@@ -126,12 +126,12 @@ namespace BRARARIO.Common
         /// sent in that code page. On failure the socket is shut down and closed, so the caller
         /// must stop the conversation when this returns false.
         /// </summary>
-        private static bool SMTPSend(string strMsg)
+        private static bool SMTPSend(string strText)
         {
             try
             {
-                Console.WriteLine("C: " + strMsg.ToString());
-                Byte[] bSend = Encoding.Default.GetBytes(strMsg.ToCharArray());
+                Console.WriteLine("C: " + strText.ToString());
+                Byte[] bSend = Encoding.Default.GetBytes(strText.ToCharArray());
                 _skSMTP.Send(bSend, bSend.Length, 0);
                 return true;
             }
@@ -155,8 +155,8 @@ namespace BRARARIO.Common
             string strReply = "";
             try
             {
-                int j = _skSMTP.Receive(bRec, bRec.Length, 0);
-                strReply = Encoding.ASCII.GetString(bRec, 0, j);
+                int bytesRead = _skSMTP.Receive(bRec, bRec.Length, 0);
+                strReply = Encoding.ASCII.GetString(bRec, 0, bytesRead);
                 Console.WriteLine("S: " + strReply.ToString());
                 if (!strReply.StartsWith(strEcho))
                 {
