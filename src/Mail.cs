@@ -130,7 +130,7 @@ namespace BRARARIO.Common
         {
             try
             {
-                Console.WriteLine("C: " + strText.ToString());
+                Console.WriteLine("C: " + strText);
                 Byte[] bSend = Encoding.Default.GetBytes(strText.ToCharArray());
                 _skSMTP.Send(bSend, bSend.Length, 0);
                 return true;
@@ -157,7 +157,7 @@ namespace BRARARIO.Common
             {
                 int bytesRead = _skSMTP.Receive(bRec, bRec.Length, 0);
                 strReply = Encoding.ASCII.GetString(bRec, 0, bytesRead);
-                Console.WriteLine("S: " + strReply.ToString());
+                Console.WriteLine("S: " + strReply);
                 if (!strReply.StartsWith(strEcho))
                 {
                     Console.WriteLine("SMTPResponse Error.");
@@ -254,9 +254,9 @@ namespace BRARARIO.Common
                 // Blank entries, as in "a@x,,b@x" or a trailing comma, are skipped. Each recipient
                 // needs its own 250 reply, so one rejected address stops the whole send.
                 for (int i = 0; i < To.Length; i++)
-                    if (To[i].Trim().ToString() != "")
+                    if (To[i].Trim() != "")
                     {
-                        _Message = "RCPT TO: " + To[i].Trim().ToString() + "\r\n";
+                        _Message = "RCPT TO: " + To[i].Trim() + "\r\n";
                         if (!SMTPSend(_Message))
                         {
                             return;
