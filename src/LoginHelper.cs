@@ -22,37 +22,37 @@ namespace BRARARIO.Common
                     strPara = strPara.Replace(" ", string.Empty);
 
                     // Empty segments, such as from "##" or a trailing '#', are skipped.
-                    var strArray = strPara.Split('#');
+                    var segments = strPara.Split('#');
                     var model = new InParaModel();
 
-                    foreach (var st in strArray)
+                    foreach (var segment in segments)
                     {
-                        if (string.IsNullOrWhiteSpace(st))
+                        if (string.IsNullOrWhiteSpace(segment))
                         {
                             continue;
                         }
                         // Keys are case-sensitive and unknown keys are ignored. When a key
                         // repeats, the later value wins. Password is never filled from this
                         // string.
-                        switch (st.Split('=')[0])
+                        switch (segment.Split('=')[0])
                         {
                             case "EmpCode":
                                 // A segment without '=' for a known key throws
                                 // IndexOutOfRangeException, which makes the whole call return
                                 // null. Text after a second '=' is dropped.
-                                model.EmpCode = st.Split('=')[1];
+                                model.EmpCode = segment.Split('=')[1];
                                 break;
 
                             case "DepartCode":
-                                model.DepartCode = st.Split('=')[1];
+                                model.DepartCode = segment.Split('=')[1];
                                 break;
 
                             case "FuctionCode":
-                                model.FuctionCode = st.Split('=')[1];
+                                model.FuctionCode = segment.Split('=')[1];
                                 break;
 
                             case "VisitNo":
-                                model.VisitNo = st.Split('=')[1];
+                                model.VisitNo = segment.Split('=')[1];
                                 break;
                         }
                     }
