@@ -55,11 +55,9 @@ namespace BRARARIO.Common
         public static int TryParseByInt32(object Str)
         {
             int num;
-            int num2 = 0;
             // A failed parse leaves num at 0, so bad or empty input returns 0.
             int.TryParse(Obj2StrTrim(Str),out num);
-            num2 = num;
-            return num2;
+            return num;
         }
 
 
@@ -72,11 +70,9 @@ namespace BRARARIO.Common
         {
             // Only ASCII digits pass; an empty string returns true.
             char[] digits = new char[] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
-            char i;
             foreach (char c in Str)
             {
-                i = c;
-                if (!BRARARIO.Common.StrHelper.WhereIn(i, digits))
+                if (!BRARARIO.Common.StrHelper.WhereIn(c, digits))
                 {
                     return false;
                 }
