@@ -143,10 +143,10 @@ namespace BRARARIO.Common
         /// </summary>
         public static void Script(Page Page, string Function)
         {
-            UpdatePanel @panel = null;
+            UpdatePanel panel = null;
             try
             {
-                @panel = (UpdatePanel)Page.Master.FindControl("upTitle");
+                panel = (UpdatePanel)Page.Master.FindControl("upTitle");
             }
             catch
             {
@@ -155,7 +155,7 @@ namespace BRARARIO.Common
                 // takes the non-panel path.
                 try
                 {
-                    @panel = (UpdatePanel)Page.FindControl("upTitle");
+                    panel = (UpdatePanel)Page.FindControl("upTitle");
                 }
                 catch
                 {
@@ -164,21 +164,21 @@ namespace BRARARIO.Common
             // A fresh key on every call means two identical calls run the script twice instead of
             // the second registration being dropped.
             string key = Guid.NewGuid().ToString();
-            if (@panel == null)
+            if (panel == null)
             {
                 Page.ClientScript.RegisterStartupScript(Page.GetType(), key, Function, true);
             }
             else
             {
-                ScriptManager.RegisterStartupScript(@panel, Page.GetType(), key, Function, true);
+                ScriptManager.RegisterStartupScript(panel, Page.GetType(), key, Function, true);
             }
         }
 
         public static void FocusControl(Page Page, string ControlID)
         {
             ControlID = HttpUtility.JavaScriptStringEncode(ControlID);
-            string Script2 = string.Format("document.getElementById('{0}').focus();", ControlID);
-            Script(Page, Script2);
+            string script = string.Format("document.getElementById('{0}').focus();", ControlID);
+            Script(Page, script);
         }
 
         /// <summary>
