@@ -243,14 +243,14 @@ namespace BRARARIO.Common
         {
             try
             {
-                XmlNode conn = parentNode.SelectSingleNode(childNodeName);
+                XmlNode childNode = parentNode.SelectSingleNode(childNodeName);
                 // A missing child is created empty and saved, so the result is only null on error.
-                if (conn == null)
+                if (childNode == null)
                 {
                     InsertNode(configPath, parentNode, childNodeName, string.Empty);
-                    conn = parentNode.SelectSingleNode(childNodeName);
+                    childNode = parentNode.SelectSingleNode(childNodeName);
                 }
-                return conn;
+                return childNode;
             }
             catch
             {
