@@ -41,9 +41,9 @@ namespace BRARARIO.Common
         {
             get
             {
-                DataSet _DataSet = new DataSet();
-                _DataSet.Tables.Add(_Columns.DataTable.Copy());
-                return _DataSet;
+                DataSet dataSet = new DataSet();
+                dataSet.Tables.Add(_Columns.DataTable.Copy());
+                return dataSet;
             }
             // Only the first table is used, and its first row becomes the pending row, so an empty
             // table throws here.
