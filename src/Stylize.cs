@@ -24,15 +24,15 @@ namespace BRARARIO.Common
             get
             {
                 // Finishes a copy of the lines, so reading Text again gives the same text.
-                System.Collections.ArrayList Strings = (System.Collections.ArrayList)_Strings.Clone();
+                System.Collections.ArrayList savedStrings = (System.Collections.ArrayList)_Strings.Clone();
                 FinishStyle();
-                System.Text.StringBuilder _String = new System.Text.StringBuilder();
+                System.Text.StringBuilder text = new System.Text.StringBuilder();
                 for (int i = 0; i < _Strings.Count; i++)
                 {
-                    _String.Append(_Strings[i].ToString().TrimEnd(' ') + "\r\n");
+                    text.Append(_Strings[i].ToString().TrimEnd(' ') + "\r\n");
                 }
-                _Strings = Strings;
-                return _String.ToString();
+                _Strings = savedStrings;
+                return text.ToString();
             }
         }
         public int PageWidth
@@ -164,16 +164,16 @@ namespace BRARARIO.Common
             char[] LFs = LFCR.ToCharArray();
             try
             {
-                string[] SArr = S.Split(LFs);
-                for (i = 0; i < SArr.Length; i++)
+                string[] sourceLines = S.Split(LFs);
+                for (i = 0; i < sourceLines.Length; i++)
                 {
-                    if (GetLength(SArr[i]) > 0 && GetLength(SArr[i]) <= PageW)
+                    if (GetLength(sourceLines[i]) > 0 && GetLength(sourceLines[i]) <= PageW)
                     {
-                        sArr.Add(SArr[i]);
+                        sArr.Add(sourceLines[i]);
                     }
-                    else if (GetLength(SArr[i]) > PageW)
+                    else if (GetLength(sourceLines[i]) > PageW)
                     {
-                        S1 = SArr[i];
+                        S1 = sourceLines[i];
                         while (GetLength(S1.ToString()) > PageW)
                         {
                             // Cuts at the most characters whose GetLength fits in PageW columns,
