@@ -22,10 +22,10 @@ namespace BRARARIO.Common
             if (datetime.Year < 1912) //處理民國年推算問題
             {
                 // TaiwanCalendar rejects dates before 1912, so mirror the year past 1912 and add
-                // the prefix. For example, 1900 gives year1 = 12, adds 23 years to reach 1923 (ROC
-                // 12), and prints as 民国前12.
-                int year1 = 1912 - datetime.Year;
-                datetime = datetime.AddYears(year1 * 2 - 1);
+                // the prefix. For example, 1900 gives yearsBefore1912 = 12, adds 23 years to reach
+                // 1923 (ROC 12), and prints as 民国前12.
+                int yearsBefore1912 = 1912 - datetime.Year;
+                datetime = datetime.AddYears(yearsBefore1912 * 2 - 1);
                 strDate = datetime.ToString(format, tw);
                 strDate = "民国前" + strDate;
             }
