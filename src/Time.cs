@@ -161,9 +161,7 @@ namespace BRARARIO.Common
 
         public static DateTime ToDateTime(string IDateTime)
         {
-            DateTime iDate = new DateTime();
-
-            iDate = Convert.ToDateTime(IDateTime);
+            DateTime iDate = Convert.ToDateTime(IDateTime);
 
             string CurrentYear = ToDateTimeString(System.DateTime.Today, "YYYY");
             // A year other than the current one that is not in the future is a ROC year: a
