@@ -6,7 +6,7 @@ namespace BRARARIO.Common
     public class Division
     {
         private Sql _Sql;
-        private Sql _Sql1;
+        private Sql _QueryHCare;
         private DataSet _DataSet = new DataSet();
 
         public Division()
@@ -15,24 +15,24 @@ namespace BRARARIO.Common
             {
                 _Sql = new Sql("DataWarehouse");
             }
-            if (_Sql1 == null)
+            if (_QueryHCare == null)
             {
-                _Sql1 = new Sql("HealthCare");
+                _QueryHCare = new Sql("HealthCare");
             }
         }
 
         public DataTable GetDivision()
         {
-            _Sql1.Command.Clear();
-            _Sql1.Command.Add("SELECT DivNo, ");
-            _Sql1.Command.Add("       DivCode, ");
-            _Sql1.Command.Add("       DivName, ");
-            _Sql1.Command.Add("       '' BigDivName, ");
-            _Sql1.Command.Add("       UpdateUser, ");
-            _Sql1.Command.Add("       UpdateTime");
-            _Sql1.Command.Add("  FROM Division ");
+            _QueryHCare.Command.Clear();
+            _QueryHCare.Command.Add("SELECT DivNo, ");
+            _QueryHCare.Command.Add("       DivCode, ");
+            _QueryHCare.Command.Add("       DivName, ");
+            _QueryHCare.Command.Add("       '' BigDivName, ");
+            _QueryHCare.Command.Add("       UpdateUser, ");
+            _QueryHCare.Command.Add("       UpdateTime");
+            _QueryHCare.Command.Add("  FROM Division ");
 
-            return _Sql1.ExecuteQuery();
+            return _QueryHCare.ExecuteQuery();
         }
 
         public DataRow GetNewDivision(DataRow Division)
@@ -85,8 +85,8 @@ namespace BRARARIO.Common
                 _Sql.ParamByName("DivNo").AsInteger = Convert.ToInt32(Division["DivNo"]);
                 _Sql.ParamByName("DivCode").AsString = Division["DivCode"].ToString().Trim();
 
-                DataTable dtban = _Sql.ExecuteQuery();
-                return int.Parse(dtban.Rows[0]["TotCount"].ToString());
+                DataTable dt = _Sql.ExecuteQuery();
+                return int.Parse(dt.Rows[0]["TotCount"].ToString());
             }
             catch
             {
