@@ -263,8 +263,8 @@ namespace BRARARIO.Common
                 _Sql.ParamByName("DrgCode").AsString = DimIcd["DrgCode"].ToString().Trim();
                 _Sql.ParamByName("OprCode").AsString = DimIcd["OprCode"].ToString().Trim();
 
-                DataTable dtban = _Sql.ExecuteQuery();
-                return int.Parse(dtban.Rows[0]["TotCount"].ToString());
+                DataTable dt = _Sql.ExecuteQuery();
+                return int.Parse(dt.Rows[0]["TotCount"].ToString());
             }
             catch
             {
