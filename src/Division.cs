@@ -43,13 +43,13 @@ namespace BRARARIO.Common
             dT.FieldByName("DivNo").AsInteger = DbConvert.ToInt32(Division["DivNo"], 0);
             dT.FieldByName("DivCode").AsString = DbConvert.ToString(Division["DivCode"], "").Trim();
             dT.FieldByName("DivName").AsString = DbConvert.ToString(Division["DivName"], "").Trim();
-            if (Convert.ToString(Division["DivCode"]).ToString().Substring(0, 1) == "M")
+            if (Convert.ToString(Division["DivCode"]).Substring(0, 1) == "M")
             {
                 dT.FieldByName("BigDivName").AsString = "内科";
             }
-            else if (Convert.ToString(Division["DivCode"]).ToString().Substring(0, 1) == "P")
+            else if (Convert.ToString(Division["DivCode"]).Substring(0, 1) == "P")
             {
-                if (Convert.ToString(Division["DivCode"]).ToString().Trim() == "PET" || Convert.ToString(Division["DivCode"]).ToString().Trim() == "PSG")
+                if (Convert.ToString(Division["DivCode"]).Trim() == "PET" || Convert.ToString(Division["DivCode"]).Trim() == "PSG")
                 {
                     dT.FieldByName("BigDivName").AsString = "other";
                 }
@@ -58,7 +58,7 @@ namespace BRARARIO.Common
                     dT.FieldByName("BigDivName").AsString = "小儿科";
                 }
             }
-            else if (Convert.ToString(Division["DivCode"]).ToString().Substring(0, 1) == "S")
+            else if (Convert.ToString(Division["DivCode"]).Substring(0, 1) == "S")
             {
                 dT.FieldByName("BigDivName").AsString = "外科";
             }
