@@ -61,10 +61,10 @@ namespace BRARARIO.Common
             decimal MinAmount = Convert.ToDecimal(Drg.Rows[0]["MinAmount"]);
 
             //secc NhiPoint
-            decimal Npage = GetPayPoint(PayAmount, Convert.ToDecimal(NhiAmount), MaxAmount, MinAmount);
+            decimal NhiPoint = GetPayPoint(PayAmount, NhiAmount, MaxAmount, MinAmount);
 
             //UpdatePayPoint
-            UpdatePayAmount(DrgNo, Convert.ToInt32(Npage));
+            UpdatePayAmount(DrgNo, Convert.ToInt32(NhiPoint));
         }
 
         /// <summary>
