@@ -20,59 +20,59 @@ namespace BRARARIO.Common
                 {
                     try
                     {
-                        int icdIdx = 0;
-                        DataRow NewdrRow = factDrg.GetNewDrgFeeMt(drRow);
+                        int detailCount = 0;
+                        DataRow headerRow = factDrg.GetNewDrgFeeMt(drRow);
 
-                        int idx_Mt = factDrg.InsertFactDrgFeeMt(NewdrRow);
+                        int drgFeeNo = factDrg.InsertFactDrgFeeMt(headerRow);
 
                         // insert DRG fee detail --ICD            
-                        if (NewdrRow["IcdCode1"].ToString().Trim() != "")
+                        if (headerRow["IcdCode1"].ToString().Trim() != "")
                         {
-                            DataRow dr1 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "1", 1);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr1);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "1", 1);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
-                        if (NewdrRow["IcdCode2"].ToString().Trim() != "")
+                        if (headerRow["IcdCode2"].ToString().Trim() != "")
                         {
-                            DataRow dr2 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "1", 2);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr2);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "1", 2);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
-                        if (NewdrRow["IcdCode3"].ToString().Trim() != "")
+                        if (headerRow["IcdCode3"].ToString().Trim() != "")
                         {
-                            DataRow dr3 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "1", 3);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr3);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "1", 3);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
-                        if (NewdrRow["IcdCode4"].ToString().Trim() != "")
+                        if (headerRow["IcdCode4"].ToString().Trim() != "")
                         {
-                            DataRow dr4 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "1", 4);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr4);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "1", 4);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
                         // DRG fee detail --Opr            
-                        if (NewdrRow["OprCode1"].ToString().Trim() != "")
+                        if (headerRow["OprCode1"].ToString().Trim() != "")
                         {
-                            DataRow dr1 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "2", 1);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr1);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "2", 1);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
-                        if (NewdrRow["OprCode2"].ToString().Trim() != "")
+                        if (headerRow["OprCode2"].ToString().Trim() != "")
                         {
-                            DataRow dr2 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "2", 2);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr2);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "2", 2);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
-                        if (NewdrRow["OprCode3"].ToString().Trim() != "")
+                        if (headerRow["OprCode3"].ToString().Trim() != "")
                         {
-                            DataRow dr3 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "2", 3);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr3);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "2", 3);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
-                        if (NewdrRow["OprCode4"].ToString().Trim() != "")
+                        if (headerRow["OprCode4"].ToString().Trim() != "")
                         {
-                            DataRow dr4 = factDrg.GetNewDrgFeeDt(NewdrRow, idx_Mt, "2", 4);
-                            icdIdx += factDrg.InsertFactDrgFeeDt(dr4);
+                            DataRow detailRow = factDrg.GetNewDrgFeeDt(headerRow, drgFeeNo, "2", 4);
+                            detailCount += factDrg.InsertFactDrgFeeDt(detailRow);
                         }
 
                     }
