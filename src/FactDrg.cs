@@ -371,7 +371,7 @@ namespace BRARARIO.Common
             {
 
                 // Receives the identity of the new header row (its DrgFeeNo) through the out parameter.
-                int i = 0;
+                int drgFeeNo = 0;
                 _NonQueryDWarehouse.Command.Clear();
                 _NonQueryDWarehouse.Command.Add("INSERT INTO FactDrgFeeMt");
                 _NonQueryDWarehouse.Command.Add(" (DrgCode        ,");
@@ -509,9 +509,9 @@ namespace BRARARIO.Common
 
                 // A successful insert returns the new DrgFeeNo, which the caller puts on every detail
                 // row. Any exception is logged under "FactDrgFeeMt" and returns 0.
-                _NonQueryDWarehouse.ExecuteNonQuery(out i);
+                _NonQueryDWarehouse.ExecuteNonQuery(out drgFeeNo);
 
-                return i;
+                return drgFeeNo;
             }
             catch (Exception exErr)
             {
