@@ -38,7 +38,7 @@ namespace BRARARIO.Common
                         // an update tried before the insert.
                         if (dimicd.SelectDimIcd(dr) == 0)
                         {
-                            int retUpdate = dimicd.UpdateDimIcd(dr);
+                            dimicd.UpdateDimIcd(dr);
 
                             int retInsert = dimicd.InsertDimIcd(dr);
                             if (retInsert > 0)
@@ -161,7 +161,7 @@ namespace BRARARIO.Common
                 DataTable dt = dimdrg.GetDimDrg();
                 // Every DRG row is deleted before the reload, so if the source read fails the
                 // table is not emptied, but a failed insert leaves that row missing.
-                int i = dimdrg.DeleteDimDrg();
+                dimdrg.DeleteDimDrg();
                 foreach (DataRow r in dt.Rows)
                 {
                     try
