@@ -1391,31 +1391,31 @@ namespace BRARARIO.Common
                 Account acc = new Account(OdbcIPDDB);
 
 
-                DataTable dtTemp_Sum = null;
-                DataTable dtTemp = null;
+                DataTable dtDaySum = null;
+                DataTable dtCareItem = null;
                 DataTable dtMedMprice = null;
                 DataTable dtMedDprice = null;
-                DataTable dtTemp2 = null;
+                DataTable dtPtinp = null;
 
 
                 double? HlTotAmt = null;
                 double TotQty = 0;
                 string sPriceCode = "";
 
-                dtTemp_Sum = GetCencelSumCareItemd(sZone, VisitNo, AccountNo);
-                dtTemp = GetCencelCareItemd(sZone, VisitNo, AccountNo);
+                dtDaySum = GetCencelSumCareItemd(sZone, VisitNo, AccountNo);
+                dtCareItem = GetCencelCareItemd(sZone, VisitNo, AccountNo);
 
-                dtTemp2 = acc.GetPtinp(dtTemp.Rows[0]);
+                dtPtinp = acc.GetPtinp(dtCareItem.Rows[0]);
 
 
-                foreach (DataRow a in dtTemp_Sum.Rows)
+                foreach (DataRow drDay in dtDaySum.Rows)
                 {
 
                     // Substring(0, 5) keeps the five-character price code part of the claim code.
                     // A claim code shorter than five characters throws, and the reversal aborts.
-                    TotQty = ChangeQty(a["NhiCode"].ToString().Substring(0, 5).Trim(), Convert.ToDouble(a["TotQty"]));
+                    TotQty = ChangeQty(drDay["NhiCode"].ToString().Substring(0, 5).Trim(), Convert.ToDouble(drDay["TotQty"]));
 
-                    sPriceCode = ChangePriceCode(a["NhiCode"].ToString().Substring(0, 5).Trim(), Convert.ToDouble(a["TotQty"]));
+                    sPriceCode = ChangePriceCode(drDay["NhiCode"].ToString().Substring(0, 5).Trim(), Convert.ToDouble(drDay["TotQty"]));
 
                     // The bulk codes always bill one unit, even if ChangeQty left a larger
                     // quantity.
@@ -1425,21 +1425,21 @@ namespace BRARARIO.Common
                     }
 
                     dtMedMprice = acc.GetMprice(sPriceCode);
-                    dtMedDprice = acc.GetDprice(dtTemp.Rows[0], dtMedMprice.Rows[0], dtTemp2.Rows[0]);
+                    dtMedDprice = acc.GetDprice(dtCareItem.Rows[0], dtMedMprice.Rows[0], dtPtinp.Rows[0]);
 
 
 
 
                     // The reversal is posted only when this returns 1.
-                    int iR = acc.GetIsRollBackAcntseq(dtTemp2.Rows[0], AccountNo);
+                    int iIsRollBack = acc.GetIsRollBackAcntseq(dtPtinp.Rows[0], AccountNo);
 
-                    if (iR == 1)
+                    if (iIsRollBack == 1)
                     {
-                        DataRow dr = GetOldMedItemd(dtTemp.Rows[0], dtTemp2.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
+                        DataRow dr = GetOldMedItemd(dtCareItem.Rows[0], dtPtinp.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
 
                         if (acc.InsertInpAcnt(dr) > 0)
                         {
-                            foreach (DataRow drItem in dtTemp.Rows)
+                            foreach (DataRow drItem in dtCareItem.Rows)
                             {
                                 // A negative stamp puts the items back into the AccountNo <= 0
                                 // pool that the posting queries pick up.
@@ -1447,11 +1447,11 @@ namespace BRARARIO.Common
                             }
                         }
 
-                        HlTotAmt = acc.GetHlTotAmt(dtTemp2.Rows[0]);
+                        HlTotAmt = acc.GetHlTotAmt(dtPtinp.Rows[0]);
 
                         // After one posting the stay's row is read again and the price tables are
                         // cleared; the next code/day group looks up its own prices.
-                        dtTemp2 = acc.GetPtinp(dtTemp.Rows[0]);
+                        dtPtinp = acc.GetPtinp(dtCareItem.Rows[0]);
                         dtMedMprice = null;
                         dtMedDprice = null;
 
@@ -1462,9 +1462,9 @@ namespace BRARARIO.Common
                 if (HlTotAmt != null)
                 {
                     int UpdInpPatient = acc.UpdateInPatientNhiAmt(VisitNo, HlTotAmt.Value);
-                    DrgEncodeController note = new DrgEncodeController(VisitNo);
+                    DrgEncodeController drgController = new DrgEncodeController(VisitNo);
                     // Convert.ToInt32 rounds half to even, so 10.5 becomes 10 and 11.5 becomes 12.
-                    note.UpdatePayPoint(Convert.ToInt32(HlTotAmt.Value));
+                    drgController.UpdatePayPoint(Convert.ToInt32(HlTotAmt.Value));
                 }
 
 
@@ -1493,11 +1493,11 @@ namespace BRARARIO.Common
                 Account acc = new Account(OdbcIPDDB);
 
 
-                DataTable dtTemp = null;
+                DataTable dtCareItem = null;
                 DataTable dtMedMprice = null;
                 DataTable dtMedDprice = null;
-                DataTable dtTemp2 = null;
-                DataTable dtTemp2A = null;
+                DataTable dtPtinp = null;
+                DataTable dtCareItemAgain = null;
 
                 // The suffix letter is dropped before price lookups; the full code is matched
                 // against MedCodeSet.NhiCode.
@@ -1512,23 +1512,23 @@ namespace BRARARIO.Common
 
 
                     // Type "O" includes today's treatments.
-                    DataTable dtTemp_Sum = GetNewSumCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), "O");
+                    DataTable dtDaySum = GetNewSumCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), "O");
 
-                    if (dtTemp_Sum.Rows.Count == 0)
+                    if (dtDaySum.Rows.Count == 0)
                     {
                         continue;
                     }
 
                     double TotQty = 0;
 
-                    foreach (DataRow a in dtTemp_Sum.Rows)
+                    foreach (DataRow drDay in dtDaySum.Rows)
                     {
 
                         try
                         {
 
-                            TotQty = ChangeQty(PriceCode[i].ToString().Substring(0, 5), Convert.ToDouble(a["TotQty"]));
-                            sPriceCode = ChangePriceCode(PriceCode[i].ToString().Substring(0, 5), Convert.ToDouble(a["TotQty"]));
+                            TotQty = ChangeQty(PriceCode[i].ToString().Substring(0, 5), Convert.ToDouble(drDay["TotQty"]));
+                            sPriceCode = ChangePriceCode(PriceCode[i].ToString().Substring(0, 5), Convert.ToDouble(drDay["TotQty"]));
 
                             // Bulk codes bill one unit per day regardless of the count.
                             if (sPriceCode == "57004" || sPriceCode == "57020" || sPriceCode == "57025" || sPriceCode == "47037" || sPriceCode == "47038")
@@ -1539,23 +1539,23 @@ namespace BRARARIO.Common
 
 
 
-                            dtTemp = GetNewCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(a["RealTreatDate"]));
+                            dtCareItem = GetNewCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(drDay["RealTreatDate"]));
 
-                            dtTemp2 = acc.GetPtinp(dtTemp.Rows[0]);
+                            dtPtinp = acc.GetPtinp(dtCareItem.Rows[0]);
                             dtMedMprice = acc.GetMprice(sPriceCode);
-                            dtMedDprice = acc.GetDprice(dtTemp.Rows[0], dtMedMprice.Rows[0], dtTemp2.Rows[0]);
+                            dtMedDprice = acc.GetDprice(dtCareItem.Rows[0], dtMedMprice.Rows[0], dtPtinp.Rows[0]);
 
                             // The row is built before the duplicate checks because its UseDate
                             // feeds them. Building it already moves the stay's sequence counter
                             // forward, even when nothing is then inserted.
-                            DataRow dr = GetOldMedItemd(dtTemp.Rows[0], dtTemp2.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
+                            DataRow dr = GetOldMedItemd(dtCareItem.Rows[0], dtPtinp.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
 
 
 
                             //當日骨鬆以天數計費，只能有一筆
                             if ((sPriceCode == "57003" || sPriceCode == "57004"))
                             {
-                                if (GetPriceNoUseTqty(dtTemp2.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) != 0)
+                                if (GetPriceNoUseTqty(dtPtinp.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) != 0)
                                 {
                                     continue;
                                 }
@@ -1568,11 +1568,11 @@ namespace BRARARIO.Common
                             // A day with nothing billed under this code or its pair gets a new
                             // entry, and every contributing item is stamped with its sequence.
                             // Items are stamped only when the insert reports at least one row.
-                            if (GetPriceUseTqty(dtTemp2.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) == 0)
+                            if (GetPriceUseTqty(dtPtinp.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) == 0)
                             {
                                 if (acc.InsertInpAcnt(dr) > 0)
                                 {
-                                    foreach (DataRow drItem in dtTemp.Rows)
+                                    foreach (DataRow drItem in dtCareItem.Rows)
                                     {
                                         acc.UpdateMedItem(drItem, Convert.ToInt32(dr["AcntSeq"].ToString()));
                                     }
@@ -1589,12 +1589,12 @@ namespace BRARARIO.Common
                                     acc.InsertInpAcnt(GetInpAcnt(drAcnt));
                                     UpdateMedItem(VisitNo, Convert.ToInt32(drAcnt["AcntSeq"].ToString().Trim()), PriceCode[i].ToString().Trim());
                                 }
-                                DataTable dtTemp_SumA = GetNewSumCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(a["RealTreatDate"]));
+                                DataTable dtDaySumAgain = GetNewSumCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(drDay["RealTreatDate"]));
 
 
 
-                                TotQty = ChangeQty(PriceCode[i].ToString().Substring(0, 5).Trim(), Convert.ToDouble(dtTemp_SumA.Rows[0]["TotQty"]));
-                                sPriceCode = ChangePriceCode(PriceCode[i].ToString().Substring(0, 5).Trim(), Convert.ToDouble(dtTemp_SumA.Rows[0]["TotQty"]));
+                                TotQty = ChangeQty(PriceCode[i].ToString().Substring(0, 5).Trim(), Convert.ToDouble(dtDaySumAgain.Rows[0]["TotQty"]));
+                                sPriceCode = ChangePriceCode(PriceCode[i].ToString().Substring(0, 5).Trim(), Convert.ToDouble(dtDaySumAgain.Rows[0]["TotQty"]));
 
                                 if (sPriceCode == "57004" || sPriceCode == "57020" || sPriceCode == "57025" || sPriceCode == "47037" || sPriceCode == "47038")
                                 {
@@ -1603,21 +1603,21 @@ namespace BRARARIO.Common
 
 
 
-                                dtTemp2A = GetNewCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(a["RealTreatDate"]));
+                                dtCareItemAgain = GetNewCareItemd(sZone, VisitNo, PriceCode[i].ToString().Trim(), Convert.ToDateTime(drDay["RealTreatDate"]));
                                 dtMedMprice = acc.GetMprice(sPriceCode);
-                                dtMedDprice = acc.GetDprice(dtTemp2A.Rows[0], dtMedMprice.Rows[0], dtTemp2.Rows[0]);
-                                dr = GetOldMedItemd(dtTemp2A.Rows[0], dtTemp2.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
+                                dtMedDprice = acc.GetDprice(dtCareItemAgain.Rows[0], dtMedMprice.Rows[0], dtPtinp.Rows[0]);
+                                dr = GetOldMedItemd(dtCareItemAgain.Rows[0], dtPtinp.Rows[0], dtMedMprice.Rows[0], dtMedDprice.Rows[0], TotQty);
 
                                 //新申報改為傳整筆申報合併加總的資料
                                 if (acc.InsertInpAcnt(dr) > 0)
                                 {
-                                    foreach (DataRow drItem in dtTemp2A.Rows)
+                                    foreach (DataRow drItem in dtCareItemAgain.Rows)
                                     {
                                         acc.UpdateMedItem(drItem, Convert.ToInt32(dr["AcntSeq"].ToString()));
                                     }
                                 }
 
-                            }//if (GetPriceUseTqty(dtTemp2.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) == 0)
+                            }//if (GetPriceUseTqty(dtPtinp.Rows[0], Convert.ToDateTime(dr["UseDate"]), sPriceCode) == 0)
 
 
                         }
@@ -1642,21 +1642,21 @@ namespace BRARARIO.Common
                 // stop the rest.
                 try
                 {
-                    DataTable dtPat = acc.GetNewInPatient(sZone, VisitNo);
+                    DataTable dtInPatient = acc.GetNewInPatient(sZone, VisitNo);
 
 
-                    foreach (DataRow dr in dtPat.Rows)
+                    foreach (DataRow dr in dtInPatient.Rows)
                     {
                         try
                         {
 
-                            DataTable dtPat3 = acc.GetPtinp(dr);
+                            DataTable dtStayPtinp = acc.GetPtinp(dr);
 
-                            double HlTotAmt = acc.GetHlTotAmt(dtPat3.Rows[0]);
+                            double HlTotAmt = acc.GetHlTotAmt(dtStayPtinp.Rows[0]);
 
                             int UpdInpPatient = acc.UpdateInPatientNhiAmt(dr["VisitNo"], HlTotAmt);
-                            DrgEncodeController note = new DrgEncodeController(dr["VisitNo"].ToString());
-                            note.UpdatePayPoint(Convert.ToInt32(HlTotAmt));
+                            DrgEncodeController drgController = new DrgEncodeController(dr["VisitNo"].ToString());
+                            drgController.UpdatePayPoint(Convert.ToInt32(HlTotAmt));
                         }
                         catch (Exception e)
                         {
