@@ -855,15 +855,15 @@ namespace BRARARIO.Common
 
             // Only the first five characters of the detail price code are compared; shorter codes
             // are compared whole so that Substring does not throw.
-            int payLoadLength = Dprice["hlpricecode"].ToString().Trim().Length;
-            if (payLoadLength >= 5)
+            int hlPriceCodeLength = Dprice["hlpricecode"].ToString().Trim().Length;
+            if (hlPriceCodeLength >= 5)
             {
-                payLoadLength = 5;
+                hlPriceCodeLength = 5;
             }
 
             // These price codes take a body position from WayNo1 as the remark; all others copy
             // the item's remark.
-            if (Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33067" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33068" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33069" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33070" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33071" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33072" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33084" || Dprice["hlpricecode"].ToString().Trim().Substring(0, payLoadLength) == "33085")
+            if (Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33067" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33068" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33069" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33070" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33071" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33072" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33084" || Dprice["hlpricecode"].ToString().Trim().Substring(0, hlPriceCodeLength) == "33085")
             {
                 dtInpAcnt.FieldByName("Remark").AsString = acc.GetBodyPosition(InpAcnt["WayNo1"]);
             }
