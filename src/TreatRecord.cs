@@ -151,7 +151,7 @@ namespace BRARARIO.Common
                 ObjMedItem.FieldByName("Acntseq").AsInteger = iAcntseq;
             }
             
-            Int32 iAcntseq1 = AcntController.UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], iAcntseq + 1);
+            AcntController.UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], iAcntseq + 1);
 
             ObjMedItem.FieldByName("StartUseDate").AsString = DbConvert.ToDateTime(InpAcnt["ExpandTime"], Convert.ToDateTime("1912/01/01")).ToShortDateString();//med_item.date1
             if (Convert.ToInt32(InpAcnt["MedType"]) >= 1410 && Convert.ToInt32(InpAcnt["MedType"]) <= 1499)//欠藥補償要用原始用藥時間(開立時間)
@@ -204,7 +204,7 @@ namespace BRARARIO.Common
                 // RollBackAcntSeq points at the entry being reversed, and that earlier entry is
                 // tagged with this entry's sequence (the Acntseq set above) in turn.
                 ObjMedItem.FieldByName("RollBackAcntSeq").AsString = Convert.ToString(Convert.ToInt32(InpAcnt["AccountNo"])).Trim();
-                Int32 isave1 = AcntController.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), ObjMedItem.FieldByName("Acntseq").AsInteger);
+                AcntController.UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["AdmitTime"], PtInp["DuplicateNo"], Convert.ToInt32(InpAcnt["AccountNo"]), ObjMedItem.FieldByName("Acntseq").AsInteger);
             }
             else
             {
@@ -746,7 +746,7 @@ namespace BRARARIO.Common
 
                     if (dNhiTotAmt != null)
                     {
-                        Int32 i2 = AcntController.UpdateInPatientNhiAmt(VisitNo, dNhiTotAmt.Value);
+                        AcntController.UpdateInPatientNhiAmt(VisitNo, dNhiTotAmt.Value);
                         DrgEncodeController DrgCode = new DrgEncodeController(VisitNo);
                         // Convert.ToInt32 rounds halves to even: 1234.5 becomes 1234 and 1235.5
                         // becomes 1236.
