@@ -170,10 +170,10 @@ namespace BRARARIO.Common
                 ObjMedItem.FieldByName("EndUseDate").AsString = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).ToShortDateString();//med_item.date2
             }
 
-            String oldPriceCode = Mprice["PriceCode"].ToString().Trim();
+            String sPriceCode = Mprice["PriceCode"].ToString().Trim();
             Double iSaleRate = 1.0;
 
-            ObjMedItem.FieldByName("PriceCode").AsString = oldPriceCode;//med_item.pricecode
+            ObjMedItem.FieldByName("PriceCode").AsString = sPriceCode;//med_item.pricecode
             ObjMedItem.FieldByName("PriceCode2").AsString = Mprice["PriceCode2"].ToString().Trim();//med_item.pricecode2
             ObjMedItem.FieldByName("PriceType").AsString = Mprice["PriceType"].ToString().Trim();//med_item.pricetype
             ObjMedItem.FieldByName("AcntNo").AsString = Mprice["AcntNo"].ToString().Trim();//med_item.costcode
@@ -214,18 +214,18 @@ namespace BRARARIO.Common
             ObjMedItem.FieldByName("GroupSeq").AsString = Convert.ToString(DBNull.Value).Trim();//med_item.hcseq
 
             //是否在健保下計價
-            String NowAccountType = "";
+            String sIsCharge = "";
             // Any AccountType other than "0" sets IsCharge Y. For "0", both amounts are forced to
             // 0 further down. Type "2" is additionally marked self-pay.
             if (InpAcnt["AccountType"].ToString().Trim() != "0")
             {
                 ObjMedItem.FieldByName("IsCharge").AsString = "Y";//med_item.bclmyn
-                NowAccountType = "Y";
+                sIsCharge = "Y";
             }
             else
             {
                 ObjMedItem.FieldByName("IsCharge").AsString = "N";//med_item.bclmyn
-                NowAccountType = "N";
+                sIsCharge = "N";
             }
 
             //是否自費
@@ -265,7 +265,7 @@ namespace BRARARIO.Common
 
             // This must stay after the sign step, because it overrides both normal and reversal
             // amounts.
-            if (NowAccountType == "N")//是否在健保下計價
+            if (sIsCharge == "N")//是否在健保下計價
             {
                 ObjMedItem.FieldByName("OrigAmt").AsString = "0";//med_item.amt
             }
@@ -275,9 +275,9 @@ namespace BRARARIO.Common
             // With no birthday, fixed counts of 7320 days and 240 months are passed instead.
             if (PtInp["Birthday"].ToString().Trim() != "")
             {
-                System.TimeSpan Iage = Convert.ToDateTime(InpAcnt["TreatTime"]).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
+                System.TimeSpan tsAge = Convert.ToDateTime(InpAcnt["TreatTime"]).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
 
-                int iDay = Iage.Days;
+                int iDay = tsAge.Days;
                 int iMonth = AcntController.GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), Convert.ToDateTime(InpAcnt["TreatTime"]));
                 iAddRate = AcntController.GetAddRate(Mprice, Dprice, InpAcnt, iDay, iMonth);
             }
@@ -299,7 +299,7 @@ namespace BRARARIO.Common
                 ObjMedItem.FieldByName("RealAmt").AsDecimal = ((Convert.ToDecimal(Dprice["Amt"]) * Convert.ToDecimal(iSaleRate) * Convert.ToDecimal(iTotQty)) * Convert.ToDecimal(iAddRate) / 100 * Convert.ToDecimal(100) / 100 + Convert.ToInt32(Dprice["AddAmt"])) * -1;//med_item.perclmrate
             }
 
-            if (NowAccountType == "N")//是否在健保下計價
+            if (sIsCharge == "N")//是否在健保下計價
             {
                 ObjMedItem.FieldByName("RealAmt").AsString = "0";
             }
@@ -367,7 +367,7 @@ namespace BRARARIO.Common
             }
 
             ObjMedItem.FieldByName("IsAllPay").AsString = Convert.ToString(DBNull.Value).Trim();//med_item.is_paidiv
-            String DocCode1 = "0";
+            String sDoctorCode = "0";
             // The doctor is the ordering user when their degree is "VS". Otherwise it is the
             // VsDrNo employee, or the patient's VsDrcode1 when VsDrNo is "0". Performer always
             // receives the same code.
@@ -376,12 +376,12 @@ namespace BRARARIO.Common
                 if (AcntController.GetDrDegree(AcntController.GetEmployee(InpAcnt["OrderUser"])) == "VS")
                 {
                     ObjMedItem.FieldByName("DoctorCode").AsString = AcntController.GetEmployee(InpAcnt["OrderUser"]);
-                    DocCode1 = AcntController.GetEmployee(InpAcnt["OrderUser"]);
+                    sDoctorCode = AcntController.GetEmployee(InpAcnt["OrderUser"]);
                 }
                 else
                 {
                     ObjMedItem.FieldByName("DoctorCode").AsString = PtInp["VsDrcode1"].ToString().Trim();
-                    DocCode1 = PtInp["VsDrcode1"].ToString().Trim();
+                    sDoctorCode = PtInp["VsDrcode1"].ToString().Trim();
                 }
             }
             else
@@ -389,17 +389,17 @@ namespace BRARARIO.Common
                 if (AcntController.GetDrDegree(AcntController.GetEmployee(InpAcnt["OrderUser"])) == "VS")
                 {
                     ObjMedItem.FieldByName("DoctorCode").AsString = AcntController.GetEmployee(InpAcnt["OrderUser"]);
-                    DocCode1 = AcntController.GetEmployee(InpAcnt["OrderUser"]);
+                    sDoctorCode = AcntController.GetEmployee(InpAcnt["OrderUser"]);
                 }
                 else
                 {
                     ObjMedItem.FieldByName("DoctorCode").AsString = AcntController.GetEmployee(InpAcnt["VsDrNo"]);
-                    DocCode1 = AcntController.GetEmployee(InpAcnt["VsDrNo"]);
+                    sDoctorCode = AcntController.GetEmployee(InpAcnt["VsDrNo"]);
 
                 }
             }
 
-            ObjMedItem.FieldByName("Performer").AsString = DocCode1;
+            ObjMedItem.FieldByName("Performer").AsString = sDoctorCode;
             ObjMedItem.FieldByName("PerformTime").AsDateTime = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01 00:00:00"));           
             ObjMedItem.FieldByName("ModifiedClerk").AsString = "SYS8";
 
