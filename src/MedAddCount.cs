@@ -8,8 +8,8 @@ namespace BRARARIO.Common
     public class MedAddCount
     {
         Sql _Sql;
-        Sql _Sql1;
-        Sql _Sql2;
+        Sql _SqlHealthRecord;
+        Sql _SqlHealthResource;
         Odbc _OdbcIPD;
         string _OdbcIPDDB;
 
@@ -19,13 +19,13 @@ namespace BRARARIO.Common
             {
                 _Sql = new Sql("HealthCare");
             }
-            if (_Sql1 == null)
+            if (_SqlHealthRecord == null)
             {
-                _Sql1 = new Sql("HealthRecord");
+                _SqlHealthRecord = new Sql("HealthRecord");
             }
-            if (_Sql2 == null)
+            if (_SqlHealthResource == null)
             {
-                _Sql2 = new Sql("HealthResource");
+                _SqlHealthResource = new Sql("HealthResource");
             }
             if (_OdbcIPD == null || _OdbcIPDDB != OdbcConnIPD)
             {
