@@ -418,7 +418,6 @@ namespace BRARARIO.Common
            Double Dos = Convert.ToDouble(InpAcnt["TotQty"]);
            Double QDos = Convert.ToDouble(InpAcnt["Dose"]);//開四捨五入
            Double NDos;
-           Double iTqty = Convert.ToDouble(InpAcnt["TotQty"]);
 
            if (Convert.ToDouble (InpAcnt["SaleRate"]) < 1 && Convert.ToDouble (InpAcnt["SaleRate"]) > 0)
            {
