@@ -82,8 +82,8 @@ namespace BRARARIO.Common
 
                                     foreach (DataRow tmprow in TransferMedItemd.Rows)
                                     {
-                                        DataRow MutlTransferImteminf = objSpceiallyCare.GetInpAcnt(tmprow);
-                                        int InsertInp = objAccount.InsertInpAcnt(MutlTransferImteminf);
+                                        DataRow drReversal = objSpceiallyCare.GetInpAcnt(tmprow);
+                                        int InsertInp = objAccount.InsertInpAcnt(drReversal);
                                         objSpceiallyCare.UpdateMedItem(VisitNo, Convert.ToInt32(tmprow["AcntSeq"].ToString().Trim()), meditem[i].ToString().Trim());
                                     }
                                     DataTable MedItemdAgain = objSpceiallyCare.GetNewSumCareItemd(sZone, VisitNo, meditem[i].ToString().Trim(), Convert.ToDateTime(rowmed["RealTreatDate"]));
@@ -124,7 +124,7 @@ namespace BRARARIO.Common
                             {
                                 DataTable Patinf = objAccount.GetPtinp(InPatientRow);
                                 double npTotAmt = objAccount.GetHlTotAmt(Patinf.Rows[0]);
-                                int ss = objAccount.UpdateInPatientNhiAmt(InPatientRow["VisitNo"], npTotAmt);
+                                objAccount.UpdateInPatientNhiAmt(InPatientRow["VisitNo"], npTotAmt);
 
                                 //自動門診入住院傳DRG
                                 DrgEncodeController DrgController = new DrgEncodeController(InPatientRow["VisitNo"].ToString());
