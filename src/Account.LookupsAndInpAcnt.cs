@@ -45,9 +45,9 @@ namespace BRARARIO.Common
                 this._OdbcIPD.Command.Add(" WHERE EngName = ?");
 
                 this._OdbcIPD.ParamByName("EngName").AsString = Way;
-                DataTable dtbMedWay = this._OdbcIPD.ExecuteQuery();
+                DataTable dtbMedMethod = this._OdbcIPD.ExecuteQuery();
 
-                return dtbMedWay.Rows[0]["Method"].ToString().Trim();
+                return dtbMedMethod.Rows[0]["Method"].ToString().Trim();
             }
             catch
             {
@@ -441,10 +441,10 @@ namespace BRARARIO.Common
             }
             // The patient record gets the next number, which is the maximum plus one. This happens
             // before the row is built, so it takes effect even if a later conversion throws.
-            int i = UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], maxAcntSeq + 1);
+            int intUpdatePtInp = UpdatePtInp(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], maxAcntSeq + 1);
             // The original entry is marked with the reversal's sequence number, the adjusted
             // AcntSeq set above.
-            int j = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], Convert.ToInt32(InpAcnt["AcntSeq"]), objInpAcnt.FieldByName("Acntseq").AsInteger);
+            int intUpdateInpAcntRollBackAcntSeq = UpdateInpAcntRollBackAcntSeq(InpAcnt["ChartNo"], InpAcnt["CkInDate"], InpAcnt["DuplicateNo"], Convert.ToInt32(InpAcnt["AcntSeq"]), objInpAcnt.FieldByName("Acntseq").AsInteger);
             objInpAcnt.FieldByName("StartUseDate").AsDateTime = Convert.ToDateTime(InpAcnt["StartUseDate"]);
             objInpAcnt.FieldByName("EndUseDate").AsDateTime = Convert.ToDateTime(InpAcnt["EndUseDate"]);
             objInpAcnt.FieldByName("PriceCode").AsString = InpAcnt["PriceCode"].ToString().Trim();
