@@ -145,7 +145,7 @@ namespace BRARARIO.Common
                 // When BloodType is "Y", the executed quantity is divided by 6 and rounded to two
                 // places. For example, an ExecQty of 10 becomes 1.67, and that rounded value feeds
                 // every amount and quantity below.
-                ExecQty = Math.Round(Convert.ToDouble(Convert.ToDouble(InpAcnt["ExecQty"]) / 6), 2);
+                ExecQty = Math.Round(Convert.ToDouble(InpAcnt["ExecQty"]) / 6, 2);
             }
             else
             {
@@ -391,19 +391,19 @@ namespace BRARARIO.Common
             objTable.FieldByName("CashAmt").AsString = Convert.ToString(DBNull.Value).Trim();
             // The prefix length is capped at 5 so Substring never runs past a short code. Codes
             // shorter than 5 characters are compared whole and so match none of the listed values.
-            int intHlpricecodeQty = Dprice["hlpricecode"].ToString().Trim().Length;
-            if (intHlpricecodeQty >= 5)
+            int intHlpricecodeLength = Dprice["hlpricecode"].ToString().Trim().Length;
+            if (intHlpricecodeLength >= 5)
             {
-                intHlpricecodeQty = 5;
+                intHlpricecodeLength = 5;
             }
             // Remark comes from a different source depending on the price code's first five
             // characters. It is the body position for the listed codes, the medication summary for
             // "50023", and the order's own remark otherwise.
-            if (Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33067" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33068" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33069" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33070" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33071" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33072" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33084" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "33085")
+            if (Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33067" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33068" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33069" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33070" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33071" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33072" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33084" || Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "33085")
             {
                 objTable.FieldByName("Remark").AsString = GetBodyPosition(InpAcnt["WayNo1"]);
             }
-            else if (Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeQty) == "50023")
+            else if (Dprice["hlpricecode"].ToString().Trim().Substring(0, intHlpricecodeLength) == "50023")
             {
                 objTable.FieldByName("Remark").AsString = Convert.ToString(InpAcnt["MedSummary"]).Trim();
             }
