@@ -751,28 +751,28 @@ namespace BRARARIO.Common
             objMedTable.FieldByName("CashClerk").AsString = Convert.ToString(DBNull.Value).Trim();
             objMedTable.FieldByName("CashAmt").AsString = Convert.ToString(DBNull.Value).Trim();
 
-            int length6;
+            int hlpricecodeLength;
             // The prefix length is capped at 5 so that Substring cannot exceed a shorter code. An
             // empty code compares as "".
-            length6 = Dprice["hlpricecode"].ToString().Trim().Length;
-            if (length6 >= 5)
+            hlpricecodeLength = Dprice["hlpricecode"].ToString().Trim().Length;
+            if (hlpricecodeLength >= 5)
             {
-                length6 = 5;
+                hlpricecodeLength = 5;
             }
 
-            if (Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33067" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33068" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33069" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33070" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33071" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33072" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33084" ||
-                Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "33085"
+            if (Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33067" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33068" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33069" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33070" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33071" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33072" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33084" ||
+                Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "33085"
                 )
             {
                 objMedTable.FieldByName("Remark").AsString = GetBodyPosition(InpAcnt["WayNo1"]);
             }
-            else if (Dprice["hlpricecode"].ToString().Trim().Substring(0, length6) == "50023")
+            else if (Dprice["hlpricecode"].ToString().Trim().Substring(0, hlpricecodeLength) == "50023")
             {
                 objMedTable.FieldByName("Remark").AsString = Convert.ToString(InpAcnt["MedSummary"]).Trim(); 
             }
