@@ -135,7 +135,7 @@ namespace BRARARIO.Common
                             // A total of zero means no keep-time surcharge for this row at all.
                             if (iKeepTime != 0)
                             {
-                                string sDay = "";
+                                string sKeepTimeCode = "";
                                 // Route 1017 draws from the 37034–37037 codes, and every other
                                 // route draws from 37038–37041. Both sets use the same limits of
                                 // 60, 240 and 480.
@@ -146,38 +146,38 @@ namespace BRARARIO.Common
                                     // and 481 in the last.
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37038";
+                                        sKeepTimeCode = "37038";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37039";
+                                        sKeepTimeCode = "37039";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37040";
+                                        sKeepTimeCode = "37040";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37041";
+                                        sKeepTimeCode = "37041";
                                     }
                                 }
                                 else
                                 {
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37034";
+                                        sKeepTimeCode = "37034";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37035";
+                                        sKeepTimeCode = "37035";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37036";
+                                        sKeepTimeCode = "37036";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37037";
+                                        sKeepTimeCode = "37037";
                                     }
                                 }
                                 // The existence check covers the whole range 37034 to 37041. If
@@ -186,20 +186,20 @@ namespace BRARARIO.Common
                                 // different.
                                 if (accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0)
                                 {   //表示沒有計價,判断是否必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     DataRow drInpAcnt2 = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                     iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
                                 }
-                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sDay) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
+                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
                                 {   //表示有計價記錄,而且加價必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     double Money = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim());
                                     // The self-pay share is Amt × AddRate / 100. For example, Amt
                                     // 200 with AddRate 30 gives 60.
                                     double SelfMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(drInpAcnt["AddRate"].ToString().Trim()) / 100;
-                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sDay);
+                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode);
                                 }
                             }
                         }
@@ -428,43 +428,43 @@ namespace BRARARIO.Common
                             }
                             if (iKeepTime != 0)
                             {
-                                string sDay = "";
+                                string sKeepTimeCode = "";
                                 if (dr["WayNo"].ToString().Trim() != "1017")
                                 {
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37038";
+                                        sKeepTimeCode = "37038";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37039";
+                                        sKeepTimeCode = "37039";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37040";
+                                        sKeepTimeCode = "37040";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37041";
+                                        sKeepTimeCode = "37041";
                                     }
                                 }
                                 else
                                 {
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37034";
+                                        sKeepTimeCode = "37034";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37035";
+                                        sKeepTimeCode = "37035";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37036";
+                                        sKeepTimeCode = "37036";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37037";
+                                        sKeepTimeCode = "37037";
                                     }
                                 }
                                 //化療藥物注射  37038-37041
@@ -475,18 +475,18 @@ namespace BRARARIO.Common
                                 //化療藥物靜脈輸液(含嗎啡類藥物)加價 37034-37037
                                 if ((accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0 && iChemCountB == 0) || (iChemCountB > 0 && iChemCount >= 2) && accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0)
                                 {   //表示沒有計價,判断是否必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     DataRow drInpAcnt2 = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                     iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
                                 }
-                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sDay) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
+                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
                                 {   //表示有計價記錄,而且加價必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     dMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim());
                                     dSelfMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(drInpAcnt["AddRate"].ToString().Trim()) / 100;
-                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], dMoney, dSelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sDay);
+                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], dMoney, dSelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode);
                                 }
                             }
                         }
@@ -945,43 +945,43 @@ namespace BRARARIO.Common
                                     }
                                     if (iKeepTime != 0)
                                     {
-                                        string sDay = "";
+                                        string sKeepTimeCode = "";
                                         if (dr["WayNo"].ToString().Trim() != "1017")
                                         {
                                             if (iKeepTime <= 60)
                                             {//2小時以下
-                                                sDay = "37038";
+                                                sKeepTimeCode = "37038";
                                             }
                                             else if (iKeepTime > 60 && iKeepTime <= 240)
                                             {//2-4小時
-                                                sDay = "37039";
+                                                sKeepTimeCode = "37039";
                                             }
                                             else if (iKeepTime > 240 && iKeepTime <= 480)
                                             {//4-8小時
-                                                sDay = "37040";
+                                                sKeepTimeCode = "37040";
                                             }
                                             else
                                             {//8-24小時
-                                                sDay = "37041";
+                                                sKeepTimeCode = "37041";
                                             }
                                         }
                                         else
                                         {
                                             if (iKeepTime <= 60)
                                             {//2小時以下
-                                                sDay = "37034";
+                                                sKeepTimeCode = "37034";
                                             }
                                             else if (iKeepTime > 60 && iKeepTime <= 240)
                                             {//2-4小時
-                                                sDay = "37035";
+                                                sKeepTimeCode = "37035";
                                             }
                                             else if (iKeepTime > 240 && iKeepTime <= 480)
                                             {//4-8小時
-                                                sDay = "37036";
+                                                sKeepTimeCode = "37036";
                                             }
                                             else
                                             {//8-24小時
-                                                sDay = "37037";
+                                                sKeepTimeCode = "37037";
                                             }
                                         }
                                         //化療藥物注射  37038-37041
@@ -990,20 +990,20 @@ namespace BRARARIO.Common
                                         //化療藥物靜脈輸液(含嗎啡類藥物)加價 37034-37037
                                         if ((accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0 && iChemCountB == 0) || (iChemCountB > 0 && iChemCount >= 2) && accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0)
                                         {   //表示沒有計價,判断是否必須自費
-                                            dtMprice = accMedItemd.GetMprice(sDay);
+                                            dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                             dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                             DataRow drInpAcnt2 = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                             iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
                                         }
-                                        else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sDay) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
+                                        else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
                                         {   //表示有計價記錄,而且加價必須自費
-                                            dtMprice = accMedItemd.GetMprice(sDay);
+                                            dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                             dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                             double Money = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim());
                                             // For example, Amt 500 with AddRate 10 gives a
                                             // self-pay share of 50.
                                             double SelfMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(drInpAcnt["AddRate"].ToString().Trim()) / 100;
-                                            int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sDay);
+                                            int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode);
                                         }
                                     }
                                 }
