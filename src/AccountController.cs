@@ -266,10 +266,10 @@ namespace BRARARIO.Common
             {
                 Account accMedItemd = new Account(OdbcIPDDB);
 
-                DataTable dtMedItemd = null, dtPtinp = null, dtMprice = null, dtDprice = null, dtHowToTaken = null, dtBloodAmt;
+                DataTable dtMedItemd = null, dtPtinp = null, dtMprice = null, dtDprice = null, dtHowToTaken = null, dtBloodMprice;
                 int iReturn = 0;
                 DataRow drInpAcnt;
-                string sHLAmt;
+                string sHlPriceCode;
                 double dMoney;
                 double dSelfMoney;
 
@@ -303,41 +303,41 @@ namespace BRARARIO.Common
                         if (drInpAcnt["MedType"].ToString().Trim() == "2112" && drInpAcnt["PriceType"].ToString().Trim() != "3")
                         {
                             //先計算本金
-                            dtBloodAmt = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString());
+                            dtBloodMprice = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString());
                             // Blood rows (2112) get up to four charges, in this order: the product
                             // itself, the handling fee 93020, the PriceCode + "-1" fee, and the
                             // 535 surcharge at most once per use date.
-                            dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
+                            dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
 
-                            DataRow drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
+                            DataRow drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
                             iReturn = accMedItemd.InsertInpAcnt(drBloodInpAcnt);
                             // The hlpricecode must be read before dtDprice is overwritten by the
                             // 93020 lookup on the next lines.
-                            sHLAmt = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
-                            dtBloodAmt = accMedItemd.GetMprice("93020");
-                            dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
+                            sHlPriceCode = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
+                            dtBloodMprice = accMedItemd.GetMprice("93020");
+                            dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
                             // For hlpricecode values 93004C, 93005C and 93006C, the 93020 charge
                             // is built with flag "Y". For all others it is built with "N".
-                            if (sHLAmt == "93004C" || sHLAmt == "93005C" || sHLAmt == "93006C")
+                            if (sHlPriceCode == "93004C" || sHlPriceCode == "93005C" || sHlPriceCode == "93006C")
                             {   //生技費用
-                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "Y");
+                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "Y");
                             }
                             else
                             {   //一般血品處理費(93020) 
-                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
+                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
                             }
                             iReturn = accMedItemd.InsertInpAcnt(drBloodInpAcnt);
                             //血品交叉比對/輸注費
-                            dtBloodAmt = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString().ToLowerInvariant().Trim() + "-1");
-                            dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
-                            drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
+                            dtBloodMprice = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString().ToLowerInvariant().Trim() + "-1");
+                            dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
+                            drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
                             iReturn = accMedItemd.InsertInpAcnt(drBloodInpAcnt);
                             //血品加價 535
                             if (accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "535") == 0)
                             {   //表示沒有計價記錄,判断是否必須自費
-                                dtBloodAmt = accMedItemd.GetMprice("535");
-                                dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
-                                DataRow drTPNInpAcnt = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
+                                dtBloodMprice = accMedItemd.GetMprice("535");
+                                dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
+                                DataRow drTPNInpAcnt = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                 iReturn = accMedItemd.InsertInpAcnt(drTPNInpAcnt);
                             }
                         }
@@ -849,10 +849,10 @@ namespace BRARARIO.Common
                                     int iRedReturn = 0;
                                     // The hlpricecode must be captured before dtDprice is replaced
                                     // by the 93020 lookup.
-                                    string sHLAmt = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
+                                    string sHlPriceCode = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
                                     dtMprice = accMedItemd.GetMprice("93020");
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
-                                    if (sHLAmt == "93004C" || sHLAmt == "93005C" || sHLAmt == "93006C")
+                                    if (sHlPriceCode == "93004C" || sHlPriceCode == "93005C" || sHlPriceCode == "93006C")
                                     {   //生技費用
                                         drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "Y");
                                     }
