@@ -266,7 +266,7 @@ namespace BRARARIO.Common
             {
                 Account accMedItemd = new Account(OdbcIPDDB);
 
-                DataTable dtMedItemd = null, dtPtinp = null, dtMprice = null, dtDprice = null, dtHowToTaken = null, dtBloodMprice;
+                DataTable dtMedItemd = null, dtPtinp = null, dtMprice = null, dtDprice = null, dtSpreadCode = null, dtBloodMprice;
                 int iReturn = 0;
                 DataRow drInpAcnt;
                 string sHlPriceCode;
@@ -529,12 +529,12 @@ namespace BRARARIO.Common
                             // This uses whatever dtDprice the most recent lookup above left
                             // behind. Moving or adding a surcharge block earlier changes which
                             // price row gets spread.
-                            dtHowToTaken = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
-                            foreach (DataRow drHowToTaken in dtHowToTaken.Rows)
+                            dtSpreadCode = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
+                            foreach (DataRow drSpreadCode in dtSpreadCode.Rows)
                             {
                                 // Each spread code becomes its own charge row, linked to the same
                                 // account sequence.
-                                dtMprice = accMedItemd.GetMprice(drHowToTaken["PriceCode"].ToString().Trim());
+                                dtMprice = accMedItemd.GetMprice(drSpreadCode["PriceCode"].ToString().Trim());
                                 dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                 DataRow drInpAcnt2 = accMedItemd.GetOtherMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                 iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
@@ -812,7 +812,7 @@ namespace BRARARIO.Common
                 DataTable dtPtinp = null;
                 DataTable dtMprice = null;
                 DataTable dtDprice = null;
-                DataTable dtHowToTaken = null;
+                DataTable dtSpreadCode = null;
                 int iReturn = 0;
                 Account accMedItemd = new Account(OdbcIPDDB);
 
@@ -1041,10 +1041,10 @@ namespace BRARARIO.Common
                                 if (drInpAcnt["PriceType"].ToString().Trim() == "3" || drInpAcnt["PriceCode"].ToString().Trim() == "0803051" || drInpAcnt["PriceCode"].ToString().Trim() == "1300657" || drInpAcnt["PriceCode"].ToString().Trim() == "1300658" || drInpAcnt["PriceCode"].ToString().Trim() == "1300659" || drInpAcnt["PriceCode"].ToString().Trim() == "1300660" || drInpAcnt["PriceCode"].ToString().Trim() == "1300661" || drInpAcnt["PriceCode"].ToString().Trim() == "1300662" || drInpAcnt["PriceCode"].ToString().Trim() == "1300663" || drInpAcnt["PriceCode"].ToString().Trim() == "1300664" || drInpAcnt["PriceCode"].ToString().Trim() == "1300665" || drInpAcnt["PriceCode"].ToString().Trim() == "1300666" || drInpAcnt["PriceCode"].ToString().Trim() == "1300667" || drInpAcnt["PriceCode"].ToString().Trim() == "1300668")
                                 {
                                     // This again uses the last dtDprice left by the blocks above.
-                                    dtHowToTaken = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
-                                    foreach (DataRow drHowToTaken in dtHowToTaken.Rows)
+                                    dtSpreadCode = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
+                                    foreach (DataRow drSpreadCode in dtSpreadCode.Rows)
                                     {
-                                        dtMprice = accMedItemd.GetMprice(drHowToTaken["PriceCode"].ToString().Trim());
+                                        dtMprice = accMedItemd.GetMprice(drSpreadCode["PriceCode"].ToString().Trim());
                                         dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                         DataRow drInpAcnt2 = accMedItemd.GetOtherMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                         iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
@@ -1055,7 +1055,7 @@ namespace BRARARIO.Common
                                 dtPtinp = null;
                                 dtMprice = null;
                                 dtDprice = null;
-                                dtHowToTaken = null;
+                                dtSpreadCode = null;
                             }
                             catch (Exception E)
                             {
