@@ -223,16 +223,16 @@ namespace BRARARIO.Common
                 {
                     // Totals are refreshed last so that they include the charges inserted above.
                     DataTable dtInpatient = accMedItemd.GetNewInPatient(sZone);
-                    foreach (DataRow dr1 in dtInpatient.Rows)
+                    foreach (DataRow drInpatient in dtInpatient.Rows)
                     {
                         try
                         {
-                            dtPtinp = accMedItemd.GetPtinp(dr1);
+                            dtPtinp = accMedItemd.GetPtinp(drInpatient);
                             // The total is recomputed from patient row 0, so GetPtinp must return
                             // at least one row for every inpatient.
                             double dTotNhiAmt = accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]);
-                            iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], dTotNhiAmt);
-                            DrgEncodeController dec = new DrgEncodeController(dr1["VisitNo"].ToString());
+                            iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], dTotNhiAmt);
+                            DrgEncodeController dec = new DrgEncodeController(drInpatient["VisitNo"].ToString());
                             // Convert.ToInt32 on a double rounds to the nearest integer, with
                             // halves going to the even number. For example, 1234.5 becomes 1234
                             // and 1235.5 becomes 1236.
@@ -565,14 +565,14 @@ namespace BRARARIO.Common
                 {
                     // The total refresh is limited to this visit.
                     DataTable dtInpatient = accMedItemd.GetNewInPatient(sZone, VisitNo);
-                    foreach (DataRow dr1 in dtInpatient.Rows)
+                    foreach (DataRow drInpatient in dtInpatient.Rows)
                     {
                         try
                         {
-                            dtPtinp = accMedItemd.GetPtinp(dr1);
+                            dtPtinp = accMedItemd.GetPtinp(drInpatient);
                             double dTotNhiAmt = accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]);
-                            iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], dTotNhiAmt);
-                            DrgEncodeController dec = new DrgEncodeController(dr1["VisitNo"].ToString());
+                            iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], dTotNhiAmt);
+                            DrgEncodeController dec = new DrgEncodeController(drInpatient["VisitNo"].ToString());
                             dec.UpdatePayPoint(Convert.ToInt32(dTotNhiAmt));
                         }
                         catch (Exception E)
@@ -782,14 +782,14 @@ namespace BRARARIO.Common
             {
                 Account accMedItemd = new Account(OdbcIPDDB);
                 DataTable dtInpatient = accMedItemd.GetNewInPatient(sZone);
-                foreach (DataRow dr1 in dtInpatient.Rows)
+                foreach (DataRow drInpatient in dtInpatient.Rows)
                 {
                     try
                     {
                         // Each patient is handled in its own try, so one failure does not stop the
                         // others from being refreshed.
-                        DataTable dtPtinp = accMedItemd.GetPtinp(dr1);
-                        int iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]));
+                        DataTable dtPtinp = accMedItemd.GetPtinp(drInpatient);
+                        int iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]));
                     }
                     catch (Exception E)
                     {
@@ -1086,14 +1086,14 @@ namespace BRARARIO.Common
                     // The inpatient list is fetched again, so the totals cover only patients still
                     // listed after all the charges above have been posted.
                     DataTable dtBaseInpatient = accMedItemd.GetNewInPatient(sZone);
-                    foreach (DataRow dr1 in dtBaseInpatient.Rows)
+                    foreach (DataRow drInpatient in dtBaseInpatient.Rows)
                     {
                         try
                         {
-                            dtPtinp = accMedItemd.GetPtinp(dr1);
+                            dtPtinp = accMedItemd.GetPtinp(drInpatient);
                             double dTotNhiAmt = accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]);
-                            iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], dTotNhiAmt);
-                            DrgEncodeController dec = new DrgEncodeController(dr1["VisitNo"].ToString());
+                            iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], dTotNhiAmt);
+                            DrgEncodeController dec = new DrgEncodeController(drInpatient["VisitNo"].ToString());
                             // The total is rounded to the nearest integer, with halves going to
                             // even, before the pay point is updated.
                             dec.UpdatePayPoint(Convert.ToInt32(dTotNhiAmt));
