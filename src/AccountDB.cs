@@ -249,9 +249,7 @@ namespace BRARARIO.Common
                 _Sql.ParamByName("TreatTime").AsDateTime = Convert.ToDateTime(TreatTime);
                 _Sql.ParamByName("WayNo").AsString = Convert.ToString(WayNo);
 
-                DataTable dtTemp = _Sql.ExecuteQuery();
-
-                return dtTemp;
+                return _Sql.ExecuteQuery();
             }
             catch
             {
