@@ -361,8 +361,7 @@ namespace BRARARIO.Common
                 }
                 // Sets ChargeStatus to C. GetVisitNo and the VisitNo overload of GetNewInPatient
                 // exclude such stays afterwards. Succeeds only if at least one row changed.
-                int _updated = UpdateInPatient(VisitNo, "C");
-                return _updated > 0;
+                return UpdateInPatient(VisitNo, "C") > 0;
             }
             catch
             {
