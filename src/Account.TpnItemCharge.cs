@@ -54,10 +54,10 @@ namespace BRARARIO.Common {
                 ItemD.FieldByName("EndUseDate").AsString = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).ToShortDateString();
             }
 
-            string OutpDrugPricecode = Mprice["PriceCode"].ToString().Trim();
+            string PriceCode = Mprice["PriceCode"].ToString().Trim();
             // DrugRatio is fixed at 1.0, so it has no effect on any amount below.
             double DrugRatio = 1.0;
-            ItemD.FieldByName("PriceCode").AsString = OutpDrugPricecode;
+            ItemD.FieldByName("PriceCode").AsString = PriceCode;
             ItemD.FieldByName("PriceCode2").AsString = Mprice["PriceCode2"].ToString().Trim();
             ItemD.FieldByName("PriceType").AsString = Mprice["PriceType"].ToString().Trim();
             ItemD.FieldByName("AcntNo").AsString = Mprice["AcntNo"].ToString().Trim();
@@ -181,10 +181,10 @@ namespace BRARARIO.Common {
             if (PtInp["Birthday"].ToString().Trim() != "") {
                 TimeSpan TS;
                 TS = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
-                int DayDff = TS.Days;
+                int DayDiff = TS.Days;
                 int MonthDiff;
                 MonthDiff = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
-                AddRatio = GetAddRate(Mprice, Dprice, InpAcnt, DayDff, MonthDiff);
+                AddRatio = GetAddRate(Mprice, Dprice, InpAcnt, DayDiff, MonthDiff);
             }
             else {
                 AddRatio = GetAddRate(Mprice, Dprice, InpAcnt, 7320, 240);
