@@ -185,10 +185,10 @@ namespace BRARARIO.Common
             // birthday, the fixed counts 7320 and 240 are passed instead.
             if (PtInp["Birthday"].ToString().Trim() != "")
             {
-                TimeSpan tsTotalYear = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
-                int dayElderly = tsTotalYear.Days;
-                int MonthElderly = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
-                intAddRate = GetAddRate(Mprice, Dprice, InpAcnt, dayElderly, MonthElderly);//調整係數
+                TimeSpan tsAge = DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")).Subtract(Convert.ToDateTime(PtInp["Birthday"]));
+                int ageDays = tsAge.Days;
+                int ageMonths = GetDiffMonth(Convert.ToDateTime(PtInp["Birthday"]), DbConvert.ToDateTime(InpAcnt["TreatTime"], Convert.ToDateTime("1912/01/01")));
+                intAddRate = GetAddRate(Mprice, Dprice, InpAcnt, ageDays, ageMonths);//調整係數
             }
             else
             {
@@ -414,8 +414,8 @@ namespace BRARARIO.Common
             objTable.FieldByName("BillNo").AsString = Convert.ToString(DBNull.Value).Trim();
             // The division code "00" falls back to the patient's admitting division for both
             // fields.
-            string _strtDiv = GetDivision(InpAcnt["OrderUser"]);
-            if (_strtDiv == "00")
+            string strDivision = GetDivision(InpAcnt["OrderUser"]);
+            if (strDivision == "00")
             {
                 objTable.FieldByName("MainDiv").AsString = PtInp["Division"].ToString().Trim();
                 objTable.FieldByName("Divcode").AsString = PtInp["Division"].ToString().Trim();
