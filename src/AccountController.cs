@@ -135,7 +135,7 @@ namespace BRARARIO.Common
                             // A total of zero means no keep-time surcharge for this row at all.
                             if (iKeepTime != 0)
                             {
-                                string sDay = "";
+                                string sKeepTimeCode = "";
                                 // Route 1017 draws from the 37034–37037 codes, and every other
                                 // route draws from 37038–37041. Both sets use the same limits of
                                 // 60, 240 and 480.
@@ -146,38 +146,38 @@ namespace BRARARIO.Common
                                     // and 481 in the last.
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37038";
+                                        sKeepTimeCode = "37038";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37039";
+                                        sKeepTimeCode = "37039";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37040";
+                                        sKeepTimeCode = "37040";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37041";
+                                        sKeepTimeCode = "37041";
                                     }
                                 }
                                 else
                                 {
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37034";
+                                        sKeepTimeCode = "37034";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37035";
+                                        sKeepTimeCode = "37035";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37036";
+                                        sKeepTimeCode = "37036";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37037";
+                                        sKeepTimeCode = "37037";
                                     }
                                 }
                                 // The existence check covers the whole range 37034 to 37041. If
@@ -186,20 +186,20 @@ namespace BRARARIO.Common
                                 // different.
                                 if (accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0)
                                 {   //表示沒有計價,判断是否必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     DataRow drInpAcnt2 = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                     iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
                                 }
-                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sDay) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
+                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
                                 {   //表示有計價記錄,而且加價必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     double Money = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim());
                                     // The self-pay share is Amt × AddRate / 100. For example, Amt
                                     // 200 with AddRate 30 gives 60.
                                     double SelfMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(drInpAcnt["AddRate"].ToString().Trim()) / 100;
-                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sDay);
+                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode);
                                 }
                             }
                         }
@@ -223,16 +223,16 @@ namespace BRARARIO.Common
                 {
                     // Totals are refreshed last so that they include the charges inserted above.
                     DataTable dtInpatient = accMedItemd.GetNewInPatient(sZone);
-                    foreach (DataRow dr1 in dtInpatient.Rows)
+                    foreach (DataRow drInpatient in dtInpatient.Rows)
                     {
                         try
                         {
-                            dtPtinp = accMedItemd.GetPtinp(dr1);
+                            dtPtinp = accMedItemd.GetPtinp(drInpatient);
                             // The total is recomputed from patient row 0, so GetPtinp must return
                             // at least one row for every inpatient.
                             double dTotNhiAmt = accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]);
-                            iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], dTotNhiAmt);
-                            DrgEncodeController dec = new DrgEncodeController(dr1["VisitNo"].ToString());
+                            iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], dTotNhiAmt);
+                            DrgEncodeController dec = new DrgEncodeController(drInpatient["VisitNo"].ToString());
                             // Convert.ToInt32 on a double rounds to the nearest integer, with
                             // halves going to the even number. For example, 1234.5 becomes 1234
                             // and 1235.5 becomes 1236.
@@ -266,10 +266,10 @@ namespace BRARARIO.Common
             {
                 Account accMedItemd = new Account(OdbcIPDDB);
 
-                DataTable dtMedItemd = null, dtPtinp = null, dtMprice = null, dtDprice = null, dtHowToTaken = null, dtBloodAmt;
+                DataTable dtMedItemd = null, dtPtinp = null, dtMprice = null, dtDprice = null, dtSpreadCode = null, dtBloodMprice;
                 int iReturn = 0;
                 DataRow drInpAcnt;
-                string sHLAmt;
+                string sHlPriceCode;
                 double dMoney;
                 double dSelfMoney;
 
@@ -303,41 +303,41 @@ namespace BRARARIO.Common
                         if (drInpAcnt["MedType"].ToString().Trim() == "2112" && drInpAcnt["PriceType"].ToString().Trim() != "3")
                         {
                             //先計算本金
-                            dtBloodAmt = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString());
+                            dtBloodMprice = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString());
                             // Blood rows (2112) get up to four charges, in this order: the product
                             // itself, the handling fee 93020, the PriceCode + "-1" fee, and the
                             // 535 surcharge at most once per use date.
-                            dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
+                            dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
 
-                            DataRow drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
+                            DataRow drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
                             iReturn = accMedItemd.InsertInpAcnt(drBloodInpAcnt);
                             // The hlpricecode must be read before dtDprice is overwritten by the
                             // 93020 lookup on the next lines.
-                            sHLAmt = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
-                            dtBloodAmt = accMedItemd.GetMprice("93020");
-                            dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
+                            sHlPriceCode = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
+                            dtBloodMprice = accMedItemd.GetMprice("93020");
+                            dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
                             // For hlpricecode values 93004C, 93005C and 93006C, the 93020 charge
                             // is built with flag "Y". For all others it is built with "N".
-                            if (sHLAmt == "93004C" || sHLAmt == "93005C" || sHLAmt == "93006C")
+                            if (sHlPriceCode == "93004C" || sHlPriceCode == "93005C" || sHlPriceCode == "93006C")
                             {   //生技費用
-                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "Y");
+                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "Y");
                             }
                             else
                             {   //一般血品處理費(93020) 
-                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
+                                drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
                             }
                             iReturn = accMedItemd.InsertInpAcnt(drBloodInpAcnt);
                             //血品交叉比對/輸注費
-                            dtBloodAmt = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString().ToLowerInvariant().Trim() + "-1");
-                            dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
-                            drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
+                            dtBloodMprice = accMedItemd.GetMprice(drInpAcnt["PriceCode"].ToString().ToLowerInvariant().Trim() + "-1");
+                            dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
+                            drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "N");
                             iReturn = accMedItemd.InsertInpAcnt(drBloodInpAcnt);
                             //血品加價 535
                             if (accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "535") == 0)
                             {   //表示沒有計價記錄,判断是否必須自費
-                                dtBloodAmt = accMedItemd.GetMprice("535");
-                                dtDprice = accMedItemd.GetDprice(dr, dtBloodAmt.Rows[0], dtPtinp.Rows[0]);
-                                DataRow drTPNInpAcnt = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtBloodAmt.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
+                                dtBloodMprice = accMedItemd.GetMprice("535");
+                                dtDprice = accMedItemd.GetDprice(dr, dtBloodMprice.Rows[0], dtPtinp.Rows[0]);
+                                DataRow drTPNInpAcnt = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtBloodMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                 iReturn = accMedItemd.InsertInpAcnt(drTPNInpAcnt);
                             }
                         }
@@ -428,43 +428,43 @@ namespace BRARARIO.Common
                             }
                             if (iKeepTime != 0)
                             {
-                                string sDay = "";
+                                string sKeepTimeCode = "";
                                 if (dr["WayNo"].ToString().Trim() != "1017")
                                 {
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37038";
+                                        sKeepTimeCode = "37038";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37039";
+                                        sKeepTimeCode = "37039";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37040";
+                                        sKeepTimeCode = "37040";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37041";
+                                        sKeepTimeCode = "37041";
                                     }
                                 }
                                 else
                                 {
                                     if (iKeepTime <= 60)
                                     {//2小時以下
-                                        sDay = "37034";
+                                        sKeepTimeCode = "37034";
                                     }
                                     else if (iKeepTime > 60 && iKeepTime <= 240)
                                     {//2-4小時
-                                        sDay = "37035";
+                                        sKeepTimeCode = "37035";
                                     }
                                     else if (iKeepTime > 240 && iKeepTime <= 480)
                                     {//4-8小時
-                                        sDay = "37036";
+                                        sKeepTimeCode = "37036";
                                     }
                                     else
                                     {//8-24小時
-                                        sDay = "37037";
+                                        sKeepTimeCode = "37037";
                                     }
                                 }
                                 //化療藥物注射  37038-37041
@@ -475,18 +475,18 @@ namespace BRARARIO.Common
                                 //化療藥物靜脈輸液(含嗎啡類藥物)加價 37034-37037
                                 if ((accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0 && iChemCountB == 0) || (iChemCountB > 0 && iChemCount >= 2) && accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0)
                                 {   //表示沒有計價,判断是否必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     DataRow drInpAcnt2 = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                     iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
                                 }
-                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sDay) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
+                                else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
                                 {   //表示有計價記錄,而且加價必須自費
-                                    dtMprice = accMedItemd.GetMprice(sDay);
+                                    dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                     dMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim());
                                     dSelfMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(drInpAcnt["AddRate"].ToString().Trim()) / 100;
-                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], dMoney, dSelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sDay);
+                                    int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], dMoney, dSelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode);
                                 }
                             }
                         }
@@ -529,12 +529,12 @@ namespace BRARARIO.Common
                             // This uses whatever dtDprice the most recent lookup above left
                             // behind. Moving or adding a surcharge block earlier changes which
                             // price row gets spread.
-                            dtHowToTaken = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
-                            foreach (DataRow drHowToTaken in dtHowToTaken.Rows)
+                            dtSpreadCode = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
+                            foreach (DataRow drSpreadCode in dtSpreadCode.Rows)
                             {
                                 // Each spread code becomes its own charge row, linked to the same
                                 // account sequence.
-                                dtMprice = accMedItemd.GetMprice(drHowToTaken["PriceCode"].ToString().Trim());
+                                dtMprice = accMedItemd.GetMprice(drSpreadCode["PriceCode"].ToString().Trim());
                                 dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                 DataRow drInpAcnt2 = accMedItemd.GetOtherMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                 iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
@@ -565,14 +565,14 @@ namespace BRARARIO.Common
                 {
                     // The total refresh is limited to this visit.
                     DataTable dtInpatient = accMedItemd.GetNewInPatient(sZone, VisitNo);
-                    foreach (DataRow dr1 in dtInpatient.Rows)
+                    foreach (DataRow drInpatient in dtInpatient.Rows)
                     {
                         try
                         {
-                            dtPtinp = accMedItemd.GetPtinp(dr1);
+                            dtPtinp = accMedItemd.GetPtinp(drInpatient);
                             double dTotNhiAmt = accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]);
-                            iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], dTotNhiAmt);
-                            DrgEncodeController dec = new DrgEncodeController(dr1["VisitNo"].ToString());
+                            iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], dTotNhiAmt);
+                            DrgEncodeController dec = new DrgEncodeController(drInpatient["VisitNo"].ToString());
                             dec.UpdatePayPoint(Convert.ToInt32(dTotNhiAmt));
                         }
                         catch (Exception E)
@@ -782,14 +782,14 @@ namespace BRARARIO.Common
             {
                 Account accMedItemd = new Account(OdbcIPDDB);
                 DataTable dtInpatient = accMedItemd.GetNewInPatient(sZone);
-                foreach (DataRow dr1 in dtInpatient.Rows)
+                foreach (DataRow drInpatient in dtInpatient.Rows)
                 {
                     try
                     {
                         // Each patient is handled in its own try, so one failure does not stop the
                         // others from being refreshed.
-                        DataTable dtPtinp = accMedItemd.GetPtinp(dr1);
-                        int iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]));
+                        DataTable dtPtinp = accMedItemd.GetPtinp(drInpatient);
+                        int iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]));
                     }
                     catch (Exception E)
                     {
@@ -812,7 +812,7 @@ namespace BRARARIO.Common
                 DataTable dtPtinp = null;
                 DataTable dtMprice = null;
                 DataTable dtDprice = null;
-                DataTable dtHowToTaken = null;
+                DataTable dtSpreadCode = null;
                 int iReturn = 0;
                 Account accMedItemd = new Account(OdbcIPDDB);
 
@@ -849,10 +849,10 @@ namespace BRARARIO.Common
                                     int iRedReturn = 0;
                                     // The hlpricecode must be captured before dtDprice is replaced
                                     // by the 93020 lookup.
-                                    string sHLAmt = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
+                                    string sHlPriceCode = dtDprice.Rows[0]["hlpricecode"].ToString().Trim();
                                     dtMprice = accMedItemd.GetMprice("93020");
                                     dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
-                                    if (sHLAmt == "93004C" || sHLAmt == "93005C" || sHLAmt == "93006C")
+                                    if (sHlPriceCode == "93004C" || sHlPriceCode == "93005C" || sHlPriceCode == "93006C")
                                     {   //生技費用
                                         drBloodInpAcnt = accMedItemd.GetBloodAcnt(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString(), "Y");
                                     }
@@ -945,43 +945,43 @@ namespace BRARARIO.Common
                                     }
                                     if (iKeepTime != 0)
                                     {
-                                        string sDay = "";
+                                        string sKeepTimeCode = "";
                                         if (dr["WayNo"].ToString().Trim() != "1017")
                                         {
                                             if (iKeepTime <= 60)
                                             {//2小時以下
-                                                sDay = "37038";
+                                                sKeepTimeCode = "37038";
                                             }
                                             else if (iKeepTime > 60 && iKeepTime <= 240)
                                             {//2-4小時
-                                                sDay = "37039";
+                                                sKeepTimeCode = "37039";
                                             }
                                             else if (iKeepTime > 240 && iKeepTime <= 480)
                                             {//4-8小時
-                                                sDay = "37040";
+                                                sKeepTimeCode = "37040";
                                             }
                                             else
                                             {//8-24小時
-                                                sDay = "37041";
+                                                sKeepTimeCode = "37041";
                                             }
                                         }
                                         else
                                         {
                                             if (iKeepTime <= 60)
                                             {//2小時以下
-                                                sDay = "37034";
+                                                sKeepTimeCode = "37034";
                                             }
                                             else if (iKeepTime > 60 && iKeepTime <= 240)
                                             {//2-4小時
-                                                sDay = "37035";
+                                                sKeepTimeCode = "37035";
                                             }
                                             else if (iKeepTime > 240 && iKeepTime <= 480)
                                             {//4-8小時
-                                                sDay = "37036";
+                                                sKeepTimeCode = "37036";
                                             }
                                             else
                                             {//8-24小時
-                                                sDay = "37037";
+                                                sKeepTimeCode = "37037";
                                             }
                                         }
                                         //化療藥物注射  37038-37041
@@ -990,20 +990,20 @@ namespace BRARARIO.Common
                                         //化療藥物靜脈輸液(含嗎啡類藥物)加價 37034-37037
                                         if ((accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0 && iChemCountB == 0) || (iChemCountB > 0 && iChemCount >= 2) && accMedItemd.GetPriceUseDate(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), "37034", "37041") == 0)
                                         {   //表示沒有計價,判断是否必須自費
-                                            dtMprice = accMedItemd.GetMprice(sDay);
+                                            dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                             dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                             DataRow drInpAcnt2 = accMedItemd.GetTPNMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                             iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
                                         }
-                                        else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sDay) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
+                                        else if (accMedItemd.GetPriceIsSelf(dtPtinp.Rows[0], Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode) != "N" && drInpAcnt["IsSelf"].ToString().Trim() == "N")
                                         {   //表示有計價記錄,而且加價必須自費
-                                            dtMprice = accMedItemd.GetMprice(sDay);
+                                            dtMprice = accMedItemd.GetMprice(sKeepTimeCode);
                                             dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                             double Money = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim());
                                             // For example, Amt 500 with AddRate 10 gives a
                                             // self-pay share of 50.
                                             double SelfMoney = Convert.ToDouble(dtDprice.Rows[0]["Amt"].ToString().Trim()) * Convert.ToDouble(drInpAcnt["AddRate"].ToString().Trim()) / 100;
-                                            int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sDay);
+                                            int i = accMedItemd.UpdateInpAcntIsSelf(dtPtinp.Rows[0], Money, SelfMoney, Convert.ToDateTime(drInpAcnt["UseDate"]), sKeepTimeCode);
                                         }
                                     }
                                 }
@@ -1041,10 +1041,10 @@ namespace BRARARIO.Common
                                 if (drInpAcnt["PriceType"].ToString().Trim() == "3" || drInpAcnt["PriceCode"].ToString().Trim() == "0803051" || drInpAcnt["PriceCode"].ToString().Trim() == "1300657" || drInpAcnt["PriceCode"].ToString().Trim() == "1300658" || drInpAcnt["PriceCode"].ToString().Trim() == "1300659" || drInpAcnt["PriceCode"].ToString().Trim() == "1300660" || drInpAcnt["PriceCode"].ToString().Trim() == "1300661" || drInpAcnt["PriceCode"].ToString().Trim() == "1300662" || drInpAcnt["PriceCode"].ToString().Trim() == "1300663" || drInpAcnt["PriceCode"].ToString().Trim() == "1300664" || drInpAcnt["PriceCode"].ToString().Trim() == "1300665" || drInpAcnt["PriceCode"].ToString().Trim() == "1300666" || drInpAcnt["PriceCode"].ToString().Trim() == "1300667" || drInpAcnt["PriceCode"].ToString().Trim() == "1300668")
                                 {
                                     // This again uses the last dtDprice left by the blocks above.
-                                    dtHowToTaken = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
-                                    foreach (DataRow drHowToTaken in dtHowToTaken.Rows)
+                                    dtSpreadCode = accMedItemd.GetSpreadCode(dtDprice.Rows[0]);
+                                    foreach (DataRow drSpreadCode in dtSpreadCode.Rows)
                                     {
-                                        dtMprice = accMedItemd.GetMprice(drHowToTaken["PriceCode"].ToString().Trim());
+                                        dtMprice = accMedItemd.GetMprice(drSpreadCode["PriceCode"].ToString().Trim());
                                         dtDprice = accMedItemd.GetDprice(dr, dtMprice.Rows[0], dtPtinp.Rows[0]);
                                         DataRow drInpAcnt2 = accMedItemd.GetOtherMedItemd(dr, dtPtinp.Rows[0], dtMprice.Rows[0], dtDprice.Rows[0], drInpAcnt["AcntSeq"].ToString());
                                         iReturn = accMedItemd.InsertInpAcnt(drInpAcnt2);
@@ -1055,7 +1055,7 @@ namespace BRARARIO.Common
                                 dtPtinp = null;
                                 dtMprice = null;
                                 dtDprice = null;
-                                dtHowToTaken = null;
+                                dtSpreadCode = null;
                             }
                             catch (Exception E)
                             {
@@ -1086,14 +1086,14 @@ namespace BRARARIO.Common
                     // The inpatient list is fetched again, so the totals cover only patients still
                     // listed after all the charges above have been posted.
                     DataTable dtBaseInpatient = accMedItemd.GetNewInPatient(sZone);
-                    foreach (DataRow dr1 in dtBaseInpatient.Rows)
+                    foreach (DataRow drInpatient in dtBaseInpatient.Rows)
                     {
                         try
                         {
-                            dtPtinp = accMedItemd.GetPtinp(dr1);
+                            dtPtinp = accMedItemd.GetPtinp(drInpatient);
                             double dTotNhiAmt = accMedItemd.GetHlTotAmt(dtPtinp.Rows[0]);
-                            iReturn = accMedItemd.UpdateInPatientNhiAmt(dr1["VisitNo"], dTotNhiAmt);
-                            DrgEncodeController dec = new DrgEncodeController(dr1["VisitNo"].ToString());
+                            iReturn = accMedItemd.UpdateInPatientNhiAmt(drInpatient["VisitNo"], dTotNhiAmt);
+                            DrgEncodeController dec = new DrgEncodeController(drInpatient["VisitNo"].ToString());
                             // The total is rounded to the nearest integer, with halves going to
                             // even, before the pay point is updated.
                             dec.UpdatePayPoint(Convert.ToInt32(dTotNhiAmt));
