@@ -38,24 +38,24 @@ namespace BRARARIO.Common
             DataTable _tableTemp;
             try
             {
-                _Sql1.Command.Clear();
-                _Sql1.Command.Add("SELECT ExamUser ");
-                _Sql1.Command.Add("  FROM ExamReportMt");
-                _Sql1.Command.Add(" WHERE OrderNo = @OrderNo");
-                _Sql1.ParamByName("OrderNo").AsString = OrderNo.ToString();
-                _tableTemp = _Sql1.ExecuteQuery();
+                _SqlHealthRecord.Command.Clear();
+                _SqlHealthRecord.Command.Add("SELECT ExamUser ");
+                _SqlHealthRecord.Command.Add("  FROM ExamReportMt");
+                _SqlHealthRecord.Command.Add(" WHERE OrderNo = @OrderNo");
+                _SqlHealthRecord.ParamByName("OrderNo").AsString = OrderNo.ToString();
+                _tableTemp = _SqlHealthRecord.ExecuteQuery();
                 return Convert.ToInt32(_tableTemp.Rows[0]["ExamUser"].ToString().Trim());
             }
             catch
              {
                  try
                  {
-                     _Sql1.Command.Clear();
-                     _Sql1.Command.Add("SELECT LabUser ");
-                     _Sql1.Command.Add("  FROM LabReportMt");
-                     _Sql1.Command.Add(" WHERE OrderNo = @OrderNo");
-                     _Sql1.ParamByName("OrderNo").AsString = OrderNo.ToString();
-                     _tableTemp = _Sql1.ExecuteQuery();
+                     _SqlHealthRecord.Command.Clear();
+                     _SqlHealthRecord.Command.Add("SELECT LabUser ");
+                     _SqlHealthRecord.Command.Add("  FROM LabReportMt");
+                     _SqlHealthRecord.Command.Add(" WHERE OrderNo = @OrderNo");
+                     _SqlHealthRecord.ParamByName("OrderNo").AsString = OrderNo.ToString();
+                     _tableTemp = _SqlHealthRecord.ExecuteQuery();
                      return Convert.ToInt32(_tableTemp.Rows[0]["LabUser"].ToString().Trim());
                  }
                  catch
@@ -76,24 +76,24 @@ namespace BRARARIO.Common
             DataTable _tableTemp;
             try
             {
-                _Sql1.Command.Clear();
-                _Sql1.Command.Add("SELECT ExamTime ");
-                _Sql1.Command.Add("  FROM ExamReportMt");
-                _Sql1.Command.Add(" WHERE OrderNo = @OrderNo");
-                _Sql1.ParamByName("OrderNo").AsString = OrderNo.ToString();
-                _tableTemp = _Sql1.ExecuteQuery();
+                _SqlHealthRecord.Command.Clear();
+                _SqlHealthRecord.Command.Add("SELECT ExamTime ");
+                _SqlHealthRecord.Command.Add("  FROM ExamReportMt");
+                _SqlHealthRecord.Command.Add(" WHERE OrderNo = @OrderNo");
+                _SqlHealthRecord.ParamByName("OrderNo").AsString = OrderNo.ToString();
+                _tableTemp = _SqlHealthRecord.ExecuteQuery();
                 return Convert.ToDateTime(_tableTemp.Rows[0]["ExamTime"].ToString().Trim());
             }
             catch
             {
                 try
                 {
-                    _Sql1.Command.Clear();
-                    _Sql1.Command.Add("SELECT LabTime ");
-                    _Sql1.Command.Add("  FROM LabReportMt");
-                    _Sql1.Command.Add(" WHERE OrderNo = @OrderNo");
-                    _Sql1.ParamByName("OrderNo").AsString = OrderNo.ToString();
-                    _tableTemp = _Sql1.ExecuteQuery();
+                    _SqlHealthRecord.Command.Clear();
+                    _SqlHealthRecord.Command.Add("SELECT LabTime ");
+                    _SqlHealthRecord.Command.Add("  FROM LabReportMt");
+                    _SqlHealthRecord.Command.Add(" WHERE OrderNo = @OrderNo");
+                    _SqlHealthRecord.ParamByName("OrderNo").AsString = OrderNo.ToString();
+                    _tableTemp = _SqlHealthRecord.ExecuteQuery();
                     return Convert.ToDateTime(_tableTemp.Rows[0]["LabTime"].ToString().Trim());
                 }
                 catch
@@ -112,14 +112,14 @@ namespace BRARARIO.Common
         {
             try
             {
-                _Sql2.Command.Clear();
-                _Sql2.Command.Add("SELECT StockCode ");
-                _Sql2.Command.Add("  FROM ExpenseStock");
-                _Sql2.Command.Add(" WHERE DepartNo = @DepartNo");
-                _Sql2.Command.Add("   AND Zone = @Zone");
-                _Sql2.ParamByName("DepartNo").AsInteger = Convert.ToInt32(DepartNo);
-                _Sql2.ParamByName("Zone").AsString = Zone.ToString();
-                DataTable _tableTemp = _Sql2.ExecuteQuery();
+                _SqlHealthResource.Command.Clear();
+                _SqlHealthResource.Command.Add("SELECT StockCode ");
+                _SqlHealthResource.Command.Add("  FROM ExpenseStock");
+                _SqlHealthResource.Command.Add(" WHERE DepartNo = @DepartNo");
+                _SqlHealthResource.Command.Add("   AND Zone = @Zone");
+                _SqlHealthResource.ParamByName("DepartNo").AsInteger = Convert.ToInt32(DepartNo);
+                _SqlHealthResource.ParamByName("Zone").AsString = Zone.ToString();
+                DataTable _tableTemp = _SqlHealthResource.ExecuteQuery();
                 return  _tableTemp.Rows[0]["StockCode"].ToString().Trim();
             }
             catch

@@ -6,8 +6,8 @@ namespace BRARARIO.Common
     public partial class Account
     {
         private Sql _Sql;
-        private Sql _Sql1;
-        private Sql _Sql2;
+        private Sql _SqlHealthRecord;
+        private Sql _SqlHealthResource;
 
         private System.Data.DataSet _DataSet = new System.Data.DataSet();
 
@@ -24,13 +24,13 @@ namespace BRARARIO.Common
             {
                 _Sql = new Sql("HealthCare");
             }
-            if (_Sql1 == null)
+            if (_SqlHealthRecord == null)
             {
-                _Sql1 = new Sql("HealthRecord");
+                _SqlHealthRecord = new Sql("HealthRecord");
             }
-            if (_Sql2 == null)
+            if (_SqlHealthResource == null)
             {
-                _Sql2 = new Sql("HealthResource");
+                _SqlHealthResource = new Sql("HealthResource");
             }
             if (_OdbcIPD == null || _OdbcIPDDB != OdbcConnIPD)
             {
