@@ -128,38 +128,38 @@ namespace BRARARIO.Common
                             }
 
                             //1.9
-                            DataTable KeepTimeTab2 = objAccount.GetKeepTime(row["VisitNo"].ToString().Trim(), Convert.ToDateTime(row["TreatTime"]).ToShortDateString().Trim(), row["WayNo"].ToString().Trim());
+                            DataTable KeepTimeTab = objAccount.GetKeepTime(row["VisitNo"].ToString().Trim(), Convert.ToDateTime(row["TreatTime"]).ToShortDateString().Trim(), row["WayNo"].ToString().Trim());
                             // Infusion minutes for the visit, date and route are summed. A total
                             // of zero means no time item is billed.
-                            int SumKeepTime2 = 0;
-                            foreach (DataRow tmprow in KeepTimeTab2.Rows)
+                            int SumKeepTime = 0;
+                            foreach (DataRow tmprow in KeepTimeTab.Rows)
                             {
                                 DataRow newrow = objAccount.GetNewKeepTime(tmprow);
-                                SumKeepTime2 += Convert.ToInt32(newrow["KeepTime"]);
+                                SumKeepTime += Convert.ToInt32(newrow["KeepTime"]);
                             }
-                            if (SumKeepTime2 != 0)
+                            if (SumKeepTime != 0)
                             {
                                 string ItemCode = "";
                                 // Route 1017 uses the 37034–37037 series and all other routes use
                                 // 37038–37041. The bands are ≤60, ≤240, ≤480 and over 480 minutes.
                                 if (row["WayNo"].ToString().Trim() != "1017")
                                 {
-                                    if (SumKeepTime2 <= 60)
+                                    if (SumKeepTime <= 60)
                                         ItemCode = "37038";
-                                    else if (SumKeepTime2 > 60 && SumKeepTime2 <= 240)
+                                    else if (SumKeepTime > 60 && SumKeepTime <= 240)
                                         ItemCode = "37039";
-                                    else if (SumKeepTime2 > 240 && SumKeepTime2 <= 480)
+                                    else if (SumKeepTime > 240 && SumKeepTime <= 480)
                                         ItemCode = "37040";
                                     else
                                         ItemCode = "37041";
                                 }
                                 else
                                 {
-                                    if (SumKeepTime2 <= 60)
+                                    if (SumKeepTime <= 60)
                                         ItemCode = "37034";
-                                    else if (SumKeepTime2 > 60 && SumKeepTime2 <= 240)
+                                    else if (SumKeepTime > 60 && SumKeepTime <= 240)
                                         ItemCode = "37035";
-                                    else if (SumKeepTime2 > 240 && SumKeepTime2 <= 480)
+                                    else if (SumKeepTime > 240 && SumKeepTime <= 480)
                                         ItemCode = "37036";
                                     else
                                         ItemCode = "37037";
@@ -310,34 +310,34 @@ namespace BRARARIO.Common
                             }
 
                             //1.9
-                            DataTable KeepTimeTab2 = objAccount.GetKeepTime(row["VisitNo"].ToString().Trim(), Convert.ToDateTime(row["TreatTime"]).ToShortDateString().Trim(), row["WayNo"].ToString().Trim());
-                            int SumKeepTime2 = 0;
-                            foreach (DataRow tmprow in KeepTimeTab2.Rows)
+                            DataTable KeepTimeTab = objAccount.GetKeepTime(row["VisitNo"].ToString().Trim(), Convert.ToDateTime(row["TreatTime"]).ToShortDateString().Trim(), row["WayNo"].ToString().Trim());
+                            int SumKeepTime = 0;
+                            foreach (DataRow tmprow in KeepTimeTab.Rows)
                             {
                                 DataRow newrow = objAccount.GetNewKeepTime(tmprow);
-                                SumKeepTime2 += Convert.ToInt32(newrow["KeepTime"]);
+                                SumKeepTime += Convert.ToInt32(newrow["KeepTime"]);
                             }
-                            if (SumKeepTime2 != 0)
+                            if (SumKeepTime != 0)
                             {
                                 string ItemCode = "";
                                 if (row["WayNo"].ToString().Trim() != "1017")
                                 {
-                                    if (SumKeepTime2 <= 60)
+                                    if (SumKeepTime <= 60)
                                         ItemCode = "37038";
-                                    else if (SumKeepTime2 > 60 && SumKeepTime2 <= 240)
+                                    else if (SumKeepTime > 60 && SumKeepTime <= 240)
                                         ItemCode = "37039";
-                                    else if (SumKeepTime2 > 240 && SumKeepTime2 <= 480)
+                                    else if (SumKeepTime > 240 && SumKeepTime <= 480)
                                         ItemCode = "37040";
                                     else
                                         ItemCode = "37041";
                                 }
                                 else
                                 {
-                                    if (SumKeepTime2 <= 60)
+                                    if (SumKeepTime <= 60)
                                         ItemCode = "37034";
-                                    else if (SumKeepTime2 > 60 && SumKeepTime2 <= 240)
+                                    else if (SumKeepTime > 60 && SumKeepTime <= 240)
                                         ItemCode = "37035";
-                                    else if (SumKeepTime2 > 240 && SumKeepTime2 <= 480)
+                                    else if (SumKeepTime > 240 && SumKeepTime <= 480)
                                         ItemCode = "37036";
                                     else
                                         ItemCode = "37037";
